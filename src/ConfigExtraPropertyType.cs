@@ -1,0 +1,9 @@
+using UnityEngine;
+namespace Alchemy
+{
+    [CreateAssetMenu(menuName = "Config/Item/ExtraPropertyType")]
+    public class ConfigExtraPropertyType : ScriptableObject
+    {
+        public PropertyTypeConfig[] propertyTypeConfigs;
+    }
+}
