@@ -94,7 +94,7 @@ namespace Alchemy
                 ExitOn(aiCom, entityGB);
                 // ParentWithoutCon pops this state and re-checks the parent's exit right away, so
                 // a chain of states can unwind in one call.
-                if (exitType == AIStateExitType.ParentWithoutCon)
+                if (exitType == AIStateExitType.ExitTable)
                 {
                     aiCom.stateTree.Pop();
                     if (aiCom.stateTree.Count > 0)

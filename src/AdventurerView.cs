@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Item;
+using static Alchemy.Item;
 
 namespace Alchemy
 {

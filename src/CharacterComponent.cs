@@ -207,7 +207,7 @@ namespace Alchemy
                 if (buffList[i].key == buff.key)
                 {
                     hasSameBuff = true;
-                    if (buff.sameBuffSettleEnum != BuffBase.SameBuffSettleEnum.None)
+                    if (buff.sameBuffSettleEnum != BuffBase.SameBuffSettleEnum.Ignore)
                     {
                         if (buff.sameBuffSettleEnum == BuffBase.SameBuffSettleEnum.CasterIndependent)
                         {
@@ -647,7 +647,7 @@ namespace Alchemy
 
             public void Add(AttributeElement attributeElement)
             {
-                if (attributeElement.type == AttrEnum.MaxHealth)
+                if (attributeElement.type == AttrEnum.Health)
                 {
                     maxHealth = maxHealth + attributeElement.num;
                     // Add floors the stats: maxHealth, attack and speed at 1, and shield and heal
@@ -712,7 +712,7 @@ namespace Alchemy
             /// </summary>
             public void Remove(AttributeElement attributeElement)
             {
-                if (attributeElement.type == AttrEnum.MaxHealth)
+                if (attributeElement.type == AttrEnum.Health)
                 {
                     maxHealth = maxHealth - attributeElement.num;
                 }else if (attributeElement.type == AttrEnum.Sheild)

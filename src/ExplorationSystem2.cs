@@ -568,7 +568,7 @@ namespace Alchemy
 
             bool haveAutoSelect = false;
 
-            if (eventGroup.eventType == MapEventType.FoundedStartPoint)
+            if (eventGroup.eventType == MapEventType.StartPoint)
             {
                 var districtConfig = districtConfigDict[mapPoint.districtID];
                 string title = "发现一个出发点";

@@ -42,7 +42,7 @@ namespace Alchemy
 
             // BoolTrue matches the exact text of true ("True"). Any other text falls through and
             // fails.
-            if (type == GameProgressConditionEnum.BoolTrue)
+            if (type == GameProgressConditionEnum.Bool)
             {
                 if (GameProgressSystem.Instance.GameProgressDict[key] == true.ToString())
                 {

@@ -449,7 +449,7 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == HealType.heal && target.CommonCBParams.ContainsKey("Property.Heal01"))
+            if (amountType == HealType.health && target.CommonCBParams.ContainsKey("Property.Heal01"))
             {
                 int level = int.Parse(target.CommonCBParams["Property.Heal01"]);
                 amount = amount * (param01[level - 1] + 1);
@@ -485,7 +485,7 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == HealType.heal && target.CommonCBParams.ContainsKey("Property.Heal02"))
+            if (amountType == HealType.health && target.CommonCBParams.ContainsKey("Property.Heal02"))
             {
                 int level = int.Parse(target.CommonCBParams["Property.Heal02"]);
                 amount = amount * (param01[level - 1] + 1);
@@ -553,7 +553,7 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.primary && target.CommonCBParams.ContainsKey("Property.AttackPrimary01"))
+            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackPrimary01"))
             {
                 int level = int.Parse(target.CommonCBParams["Property.AttackPrimary01"]);
                 amount = amount * (param01[level - 1] + 1);
@@ -628,7 +628,7 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.primary && target.CommonCBParams.ContainsKey("Property.AttackFire01"))
+            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackFire01"))
             {
                 int level = int.Parse(target.CommonCBParams["Property.AttackFire01"]);
                 amount = amount * (param01[level - 1] + 1);
@@ -671,7 +671,7 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.primary && target.CommonCBParams.ContainsKey("Property.AttackWater01"))
+            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackWater01"))
             {
                 int level = int.Parse(target.CommonCBParams["Property.AttackWater01"]);
                 amount = amount * (param01[level - 1] + 1);

@@ -37,7 +37,7 @@ namespace Alchemy
         {
             // Only the call with isTarget false changes the amount.
             if (isTarget) return;
-            if (amountType == DamageType.Physical)
+            if (amountType == DamageType.Primary)
             {
                 if (target.CommonCBParams.ContainsKey("Property.AttackWater01"))
                 {

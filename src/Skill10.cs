@@ -1,10 +1,8 @@
-using static CharacterComponent;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using static Card;
 
 namespace Alchemy
 {

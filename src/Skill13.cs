@@ -1,4 +1,3 @@
-using static CharacterComponent;
 using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;

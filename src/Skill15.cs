@@ -1,4 +1,3 @@
-using static CharacterComponent;
 using UnityEngine;
 using DG.Tweening;
 using DG.Tweening.Core;
