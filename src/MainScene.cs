@@ -130,6 +130,54 @@ namespace Alchemy
             var loopMapSelectView = viewManager.alchemyView.loopMapSelectView;
             loopMapSelectView.rootTab = Cells(loopMapSelectView, "rootTab", 4);
             loopMapSelectView.developerItemView.gameObject.SetActive(false);
+
+            var adventurerView = viewManager.adventurerView;
+            adventurerView.adventurerFormationView.gameObject.SetActive(false);
+            Nest(adventurerView, "rootBag", "bagView", "btnBagBG");
+            Nest(adventurerView, "rootDetail", "teamMemberInfoView", "btnDetailBG");
+            Nest(adventurerView, "rootEquipMenu", "btnEquipChange", "btnEquipDetail");
+            Nest(adventurerView, "rootMenu", "rootEquipMenu", "btnMenuBG");
+            Nest(adventurerView, "rootEquipDetail", "itemDetailView", "btnEquipDetailBG");
+            Nest(explorationMapView, "rootBag", "bagView", "btnBagBG", "btnConfirm");
+            Nest(explorationMapView, "rootTipText", "textTipTitle", "textTipContent");
+            Nest(explorationMapView, "tipView", "rootTipText", "rootTipBtn");
+            Nest(explorationMapView, "rootTip", "tipView");
+            Nest(viewManager.alchemyView, "rootMix", "itemDetailView", "alchemyMixSelectView", "btnDetailBG");
+            Nest(viewManager.alchemyView, "rootInputLimit", "textInput");
+            var alchemyLoopView = viewManager.alchemyView.alchemyLoopView;
+            Nest(alchemyLoopView, "baseMaterialView", "textBaseMaterialTip", "tempMaterial", "rootMaterial", "btnNext", "baseItem");
+            Nest(alchemyLoopView, "rootEffectGrade", "tempEffectGrade");
+            Nest(alchemyLoopView, "bgEffectGrade", "rootEffectGrade");
+            Nest(alchemyLoopView, "rootLine", "tempLine");
+            Nest(alchemyLoopView, "rootLoop", "rootLine", "tempLoop");
+            Nest(viewManager.tipView, "rootTipA", "textTipA");
+            foreach (var view in All<AutoSkillSettingView>())
+                Nest(view, "rootSelect", "scrollAutoSkillSelect", "rootPrioritySelecting", "btnSelectBG");
+            foreach (var view in All<BattleSceneView>())
+            {
+                Nest(view, "rootSkillFrame", "rootSkills", "btnLastSkillPage", "btnNextSkillPage");
+                Nest(view, "rootActingText", "textActing");
+            }
+        }
+
+        /// <summary>Puts what an owner's fields hold under the object of another of its fields, as
+        /// the scene nests a panel and what it shows and hides with it. An empty engine-type field
+        /// gets its object here, named after the field.</summary>
+        static void Nest(MonoBehaviour owner, string parent, params string[] children)
+        {
+            var parentNode = Field(owner, parent).transform;
+            foreach (var child in children) Field(owner, child).transform.SetParent(parentNode, false);
+        }
+
+        static Component Field(MonoBehaviour owner, string name)
+        {
+            var field = owner.GetType().GetField(name);
+            if ((Object)field.GetValue(owner) == null)
+            {
+                var node = Node(owner.transform, name);
+                field.SetValue(owner, typeof(Transform).IsAssignableFrom(field.FieldType) ? node : node.gameObject.AddComponent(field.FieldType));
+            }
+            return (Component)field.GetValue(owner);
         }
 
         static RectTransform DragCell(Component owner, string name)

@@ -150,9 +150,15 @@ namespace UnityEngine
                 }
                 if (value is IList items)
                 {
-                    foreach (var item in items) if (item != null && IsSerializableClass(item.GetType()) && !item.GetType().IsValueType) Materialize(item, depth + 1);
-                    if (t.IsArray && t.GetElementType().IsValueType && IsSerializableClass(t.GetElementType()))
-                        for (int i = 0; i < items.Count; i++) { var boxed = items[i]; Materialize(boxed, depth + 1); items[i] = boxed; }
+                    var element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                    if (IsSerializableClass(element))
+                        for (int i = 0; i < items.Count; i++)
+                        {
+                            // A null element comes back as a default one, as Unity writes it.
+                            var item = items[i] ?? New(element);
+                            Materialize(item, depth + 1);
+                            items[i] = item;
+                        }
                 }
                 else if (IsSerializableClass(t))
                 {

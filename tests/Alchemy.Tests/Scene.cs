@@ -37,5 +37,18 @@ namespace Alchemy.Tests
         protected static GameObject Find(string path) => Engine.Find(path) ?? throw new ArgumentException("no such object: " + path);
         protected static void Click(string path) => Engine.Click(Find(path));
         protected static string Text(string path) => Find(path).GetComponent<Text>().text;
+
+        /// <summary>New game from the begin view, clicking through the conversations it opens.</summary>
+        protected static void NewGame()
+        {
+            Click("ViewManager/beginView/btnNew");
+            CloseConversation();
+        }
+
+        protected static void CloseConversation()
+        {
+            for (int i = 0; i < 20 && Find("ViewManager/conversationView").activeInHierarchy; i++)
+                Click("ViewManager/conversationView/bgClick");
+        }
     }
 }
