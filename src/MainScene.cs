@@ -153,6 +153,8 @@ namespace Alchemy
             Nest(viewManager.tipView, "rootTipA", "textTipA");
             foreach (var view in All<AutoSkillSettingView>())
                 Nest(view, "rootSelect", "scrollAutoSkillSelect", "rootPrioritySelecting", "btnSelectBG");
+            foreach (var view in All<TeamMemberInfoView>())
+                Nest(view, "rootSkillInfo", "textSkillTitle", "textSkillDes");
             foreach (var view in All<BattleSceneView>())
             {
                 Nest(view, "rootSkillFrame", "rootSkills", "btnLastSkillPage", "btnNextSkillPage");
