@@ -155,6 +155,8 @@ namespace Alchemy
                 Nest(view, "rootSelect", "scrollAutoSkillSelect", "rootPrioritySelecting", "btnSelectBG");
             foreach (var view in All<HelpView>())
                 Nest(view, "rootMain", "rootTexture", "dragBoard", "btnClose");
+            foreach (var view in All<TeamMemberInfoView>())
+                Nest(view, "rootSkillInfo", "textSkillTitle", "textSkillDes");
             foreach (var view in All<BattleSceneView>())
             {
                 Nest(view, "rootSkillFrame", "rootSkills", "btnLastSkillPage", "btnNextSkillPage");
