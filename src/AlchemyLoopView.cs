@@ -160,6 +160,7 @@ namespace Alchemy
             alchemyLoopDict.Clear();
             loopIndexList.Clear();
             selectLoopIndex = -1;
+            totalMaterialCount = 0;
             rootLoop.transform.localPosition = Vector3.zero;
             alchemyLoopResultView.ResetView();
         }
