@@ -333,8 +333,8 @@ namespace Alchemy
 
         public void FromSystem()
         {
-            // Equipment and bag lists are copied, so later changes in play do not reach this slot
-            // before the next save. The formation is stored by reference.
+            // Equipment, bag and formation lists are copied, so later changes in play do not reach
+            // this slot before the next save.
             this.bagList = new List<Item>(ItemSystem.Instance.GetBagList());
 
             equipmentList01 = new List<Item>();
@@ -352,7 +352,7 @@ namespace Alchemy
             {
                 equipmentList03 = new List<Item>(ExplorationSystem.Instance.GetAdventurer(2).equipList);
             }
-            adventuresFormation = ExplorationSystem.Instance.AdventurersFormation;
+            adventuresFormation = new List<Vector2Int>(ExplorationSystem.Instance.AdventurersFormation);
 
 
             unlockStartPoint = new List<MapStartPoint>();

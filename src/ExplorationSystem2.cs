@@ -144,9 +144,10 @@ namespace Alchemy
             for (int i = 0; i < equipmentList.Count; i++)
             {
                 Item item = equipmentList[i];
-                // An itemID of 0 marks an empty slot in saved data. This relies on equipmentList
-                // having no more than the 6 slots created in InitData.
-                if (item.itemID != 0)
+                // Null (a slot saved in this session) or an itemID of 0 (saved data) marks an empty
+                // slot. This relies on equipmentList having no more than the 6 slots created in
+                // InitData.
+                if (item != null && item.itemID != 0)
                 {
                     adventurerList[charIndex].equipList[i] = item;
                 }
