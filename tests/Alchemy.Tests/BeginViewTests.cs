@@ -31,6 +31,9 @@ namespace Alchemy.Tests
             Assert.Contains(new MapStartPoint { districtID = 106 }, ExplorationSystem.Instance.UnlockDistrictDict.Values.SelectMany(points => points));
             Assert.True(Find("ViewManager/explorationMapView").activeInHierarchy);
             Assert.Contains(ExplorationSystem.Instance.DistrictConfigDict[106].districtName, Text("ViewManager/explorationMapView/textHeadTip"));
+            Engine.Run(0.5f);
+            Assert.Equal(-1600, ViewManager.Instance.beginView.rootScroll.content.localPosition.x);
+            Assert.True(Find(Begin + "btnSave").activeSelf);
         }
 
         [Fact]
