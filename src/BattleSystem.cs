@@ -229,8 +229,8 @@ namespace Alchemy
             battleSceneView.RemoveCharacter(characterComponent);
             groupB.Remove(characterComponent);
             groupA.Remove(characterComponent);
-            // Only group 0 characters get BattleEndCallback here; EndBattle calls it for every
-            // character before removing it, so group 0 gets it twice there.
+            // Only group 0 characters get BattleEndCallback, here, once: when they leave the
+            // battle or when EndBattle removes them.
             if (characterComponent.group == 0)
             {
                 characterComponent.BattleEndCallback();
@@ -296,7 +296,6 @@ namespace Alchemy
             // during the loop.
             for (int i = characterList.Count - 1; i >= 0; i--)
             {
-                characterList[i].BattleEndCallback();
                 RemoveCharator(characterList[i]);
             }
             minSpeed = 9999;
