@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
         public bool dragging;
         public RaycastResult pointerCurrentRaycast;
         public GameObject pointerPress;

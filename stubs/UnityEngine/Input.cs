@@ -54,7 +54,6 @@ namespace UnityEngine
         static PointerEventData NewEventData(GameObject target) => new PointerEventData
         {
             position = target.transform.position,
-            pressPosition = Input.mousePosition,
             pointerCurrentRaycast = new RaycastResult { gameObject = target },
         };
 
@@ -91,10 +90,9 @@ namespace UnityEngine
             if (target == null || !target.activeInHierarchy) throw new ArgumentException("not on screen: " + (target == null ? "null" : PathOf(target)));
         }
 
-        /// <summary>A click: the press in one frame, the release and the click in the next.</summary>
-        public static void Click(GameObject target)
+        /// <summary>Moves onto the object and presses on it, in one frame.</summary>
+        static PointerEventData Press(GameObject target)
         {
-            CheckClickable(target);
             var data = NewEventData(target);
             Input.pending.Add(() =>
             {
@@ -103,6 +101,14 @@ namespace UnityEngine
                 SendMouse(target, "OnMouseDown");
             });
             Step();
+            return data;
+        }
+
+        /// <summary>A click: the press in one frame, the release and the click in the next.</summary>
+        public static void Click(GameObject target)
+        {
+            CheckClickable(target);
+            var data = Press(target);
             Input.pending.Add(() =>
             {
                 Input.Release();
@@ -119,14 +125,7 @@ namespace UnityEngine
         {
             CheckClickable(from);
             CheckClickable(to);
-            var data = NewEventData(from);
-            Input.pending.Add(() =>
-            {
-                MoveTo(from);
-                data.pointerPress = ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.pointerDownHandler);
-                SendMouse(from, "OnMouseDown");
-            });
-            Step();
+            var data = Press(from);
             Input.pending.Add(() =>
             {
                 data.dragging = true;
@@ -169,11 +168,7 @@ namespace UnityEngine
         {
             CheckClickable(target);
             var field = target.GetComponent<InputField>();
-            Input.pending.Add(() =>
-            {
-                field.text = text;
-                field.onEndEdit.Invoke(text);
-            });
+            Input.pending.Add(() => field.text = text);
             Step();
         }
     }

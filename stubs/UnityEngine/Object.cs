@@ -127,7 +127,6 @@ namespace UnityEngine
         public GameObject gameObject { get => owner; internal set => owner = value; }
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get; set; } = "Untagged";
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
@@ -170,7 +169,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time);
         public void CancelInvoke(string methodName) => Scheduler.CancelInvoke(this, methodName);
-        public void CancelInvoke() => Scheduler.CancelInvoke(this, null);
     }
 
     public class ScriptableObject : Object

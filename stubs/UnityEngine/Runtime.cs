@@ -22,7 +22,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(message?.ToString() ?? "Null", "", LogType.Log);
-        public static void LogWarning(object message) => Write(message?.ToString() ?? "Null", "", LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString() ?? "Null", "", LogType.Error);
         public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception);
 

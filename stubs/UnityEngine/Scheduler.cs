@@ -97,6 +97,6 @@ namespace UnityEngine
 
         public static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, Time.time + time));
         public static void CancelInvoke(MonoBehaviour owner, string method) =>
-            invokes.RemoveAll(c => ReferenceEquals(c.owner, owner) && (method == null || c.method == method));
+            invokes.RemoveAll(c => ReferenceEquals(c.owner, owner) && c.method == method);
     }
 }

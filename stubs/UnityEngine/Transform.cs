@@ -78,8 +78,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex() => parentTransform == null ? Engine.roots.IndexOf(gameObject) : parentTransform.children.IndexOf(this);
-
         /// <summary>-1 or an index past the end moves it last.</summary>
         public void SetSiblingIndex(int index)
         {
@@ -96,11 +94,9 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         [SerializeField] Vector2 sizeDeltaValue = new Vector2(100, 100);
-        [SerializeField] Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
-        public Vector2 anchorMin { get => anchorMinValue; set => anchorMinValue = value; }
         public Vector2 anchorMax { get => anchorMaxValue; set => anchorMaxValue = value; }
         public Vector2 anchoredPosition
         {

@@ -25,10 +25,7 @@ namespace UnityEngine.UI
         public string text { get => textValue; set => textValue = value ?? ""; }
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
+    public class Selectable : UIBehaviour { }
 
     public class Button : Selectable, IPointerClickHandler
     {
@@ -38,7 +35,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
+            if (isActiveAndEnabled) onClick.Invoke();
         }
     }
 
@@ -50,10 +47,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-
         [SerializeField] string textValue = "";
-        public SubmitEvent onEndEdit = new SubmitEvent();
 
         public string text { get => textValue; set => textValue = value ?? ""; }
     }
