@@ -142,6 +142,7 @@ namespace Alchemy
             Nest(explorationMapView, "rootTipText", "textTipTitle", "textTipContent");
             Nest(explorationMapView, "tipView", "rootTipText", "rootTipBtn");
             Nest(explorationMapView, "rootTip", "tipView");
+            Nest(explorationMapView, "rootTip", "textTipCountDown");
             Nest(viewManager.alchemyView, "rootMix", "itemDetailView", "alchemyMixSelectView", "btnDetailBG");
             Nest(viewManager.alchemyView, "rootInputLimit", "textInput");
             var alchemyLoopView = viewManager.alchemyView.alchemyLoopView;
