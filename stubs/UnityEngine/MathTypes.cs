@@ -166,6 +166,8 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random();
 
+        public static void InitState(int seed) { generator = new System.Random(seed); }
+
         /// <summary>Integer range: the maximum is excluded (it returns min when max is not above min).</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
