@@ -141,8 +141,7 @@ namespace Alchemy
             Nest(explorationMapView, "rootBag", "bagView", "btnBagBG", "btnConfirm");
             Nest(explorationMapView, "rootTipText", "textTipTitle", "textTipContent");
             Nest(explorationMapView, "tipView", "rootTipText", "rootTipBtn");
-            Nest(explorationMapView, "rootTip", "tipView");
-            Nest(explorationMapView, "rootTip", "textTipCountDown");
+            Nest(explorationMapView, "rootTip", "tipView", "textTipCountDown");
             Nest(viewManager.alchemyView, "rootMix", "itemDetailView", "alchemyMixSelectView", "btnDetailBG");
             Nest(viewManager.alchemyView, "rootInputLimit", "textInput");
             var alchemyLoopView = viewManager.alchemyView.alchemyLoopView;
