@@ -17,9 +17,7 @@ namespace Alchemy.Tests
         void OpenAdventurerView()
         {
             NewGame();
-            Click("ViewManager/explorationMapView/btnExit");
-            Click("ViewManager/explorationMapView/rootBag/btnConfirm");
-            CloseConversation();
+            EndExploration();
         }
 
         static Item AddToBag(int itemID)

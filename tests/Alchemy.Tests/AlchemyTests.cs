@@ -63,9 +63,7 @@ namespace Alchemy.Tests
         static void AfterFirstExploration()
         {
             NewGame();
-            Click("ViewManager/explorationMapView/btnExit");
-            Click("ViewManager/explorationMapView/rootBag/btnConfirm");
-            CloseConversation();
+            EndExploration();
             Click("ViewManager/adventurerView/btnExit");
         }
 

@@ -40,7 +40,7 @@ namespace Alchemy.Tests
         public void SaveThenLoadInAFreshSceneRestoresTheSavedState()
         {
             NewGame();
-            ToAdventurerView();
+            EndExploration();
             ItemSystem.Instance.BagAddItems(ItemSystem.Instance.InitNewItem(2101, 60));
             Click(Adventurer + "rootTeam/rootCharactor (1)/rootItem/rootEquip (3)/btnClickBoard");
             Click(Adventurer + "rootBag/bagView/rootItem/tempItem (1)");
@@ -74,7 +74,7 @@ namespace Alchemy.Tests
         public void LoadOfASlotSavedInThisSessionBringsBackItsFormation()
         {
             NewGame();
-            ToAdventurerView();
+            EndExploration();
             MoveAdventurer(2, 7);
             SaveInSlot(0);
             var formation = new List<Vector2Int>(ExplorationSystem.Instance.AdventurersFormation);
@@ -90,7 +90,7 @@ namespace Alchemy.Tests
         public void SaveOrLoadWithoutASlotAndLoadOfAnEmptySlotDoNothing()
         {
             NewGame();
-            ToAdventurerView();
+            EndExploration();
             Click(Adventurer + "btnExit");
             Click(Begin + "btnSave");
             Assert.Equal("", File.ReadAllText(SaveFile));
@@ -105,14 +105,6 @@ namespace Alchemy.Tests
             Click(Begin + "btnLoad");
             Assert.False(Find(Begin + "btnSave").activeSelf);
             Assert.Empty(ItemSystem.Instance.GetBagList());
-        }
-
-        /// <summary>From the exploration New game starts, ends it and comes to the adventurers.</summary>
-        static void ToAdventurerView()
-        {
-            Click("ViewManager/explorationMapView/btnExit");
-            Click("ViewManager/explorationMapView/rootBag/btnConfirm");
-            CloseConversation();
         }
 
         /// <summary>Drags the adventurer in one formation cell to another, from the adventurer view,

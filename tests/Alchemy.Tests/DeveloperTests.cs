@@ -11,7 +11,7 @@ namespace Alchemy.Tests
         public void HoldingPOnRecipesGeneratesTheAskedItemsIntoTheBag()
         {
             NewGame();
-            EventTests.Return();
+            EndExploration();
             Click("ViewManager/adventurerView/btnExit");
             Click("ViewManager/beginView/btnAlchemy");
             Assert.False(Find(Dev).activeSelf);

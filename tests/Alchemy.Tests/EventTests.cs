@@ -10,15 +10,6 @@ namespace Alchemy.Tests
         const string MapSelect = "ViewManager/adventurerView/mapSelectView/";
         const string Help = MapSelect + "helpView/";
 
-        /// <summary>Leaves the exploration through Exit and Confirm and clicks through the words
-        /// the return plays.</summary>
-        internal static void Return()
-        {
-            Click("ViewManager/explorationMapView/btnExit");
-            Click("ViewManager/explorationMapView/rootBag/btnConfirm");
-            CloseConversation();
-        }
-
         [Fact]
         public void FirstExplorationTalkStopsTheWalkUntilItsEventFunLine()
         {
@@ -40,7 +31,7 @@ namespace Alchemy.Tests
         public void ProgressKeyOfFirstExplorationUnlocksTheLakeStartPoint()
         {
             NewGame();
-            Return();
+            EndExploration();
             Click("ViewManager/adventurerView/btnSend");
             Click(MapSelect + "btnRegion");
             var regions = new List<string>();
@@ -54,7 +45,7 @@ namespace Alchemy.Tests
         {
             NewGame();
             GameProgressSystem.Instance.GameProgressDict.Remove("AfterRookie");
-            Return();
+            EndExploration();
             Click("ViewManager/adventurerView/btnSend");
             Assert.True(Find(Help + "rootMain").activeSelf);
             Assert.Equal("后山竹林", Text(MapSelect + "textDistrictName"));
@@ -75,7 +66,7 @@ namespace Alchemy.Tests
         public void HelpOpensPansAndClosesAndReopensCentred()
         {
             NewGame();
-            Return();
+            EndExploration();
             Click("ViewManager/adventurerView/btnSend");
             var texture = Find(Help + "rootMain/rootTexture").transform;
             Find(Help + "rootMain/btnClose").transform.position = new Vector3(120, 40, 0);

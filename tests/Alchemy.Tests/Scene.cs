@@ -45,6 +45,15 @@ namespace Alchemy.Tests
             CloseConversation();
         }
 
+        /// <summary>Leaves the exploration through Exit and Confirm and clicks through the words the
+        /// return plays, landing on the adventurer view.</summary>
+        protected static void EndExploration()
+        {
+            Click("ViewManager/explorationMapView/btnExit");
+            Click("ViewManager/explorationMapView/rootBag/btnConfirm");
+            CloseConversation();
+        }
+
         protected static void CloseConversation()
         {
             for (int i = 0; i < 20 && Find("ViewManager/conversationView").activeInHierarchy; i++)
