@@ -92,7 +92,7 @@ namespace Alchemy
             if (CheckCanExit(aiCom, entityGB))
             {
                 ExitOn(aiCom, entityGB);
-                // ParentWithoutCon pops this state and re-checks the parent's exit right away, so
+                // ExitTable pops this state and re-checks the parent's exit right away, so
                 // a chain of states can unwind in one call.
                 if (exitType == AIStateExitType.ExitTable)
                 {

@@ -193,7 +193,7 @@ namespace Alchemy
         }
 
         /// <summary>
-        /// Stacking rules, decided by the incoming buff's sameBuffSettleEnum. None drops a
+        /// Stacking rules, decided by the incoming buff's sameBuffSettleEnum. Ignore drops a
         /// duplicate key. Cover replaces the old buff. PasteParam merges its parameters into the
         /// existing buff. CasterIndependent adds a separate copy unless this caster already has
         /// one. The loop runs backwards because Cover removes entries while it walks the list.

@@ -212,27 +212,24 @@ namespace Alchemy
             for (int i = BattleSystem.Instance.adventurersAutoSkillTables[adventurer].Count - 1; i >= 0; i--)
             {
                 var skillData = BattleSystem.Instance.adventurersAutoSkillTables[adventurer][i];
-                // After ResetEquipmentState rebuilds skillList with new SkillData instances, the
-                // normal attack entry is swapped for the new instance and keeps its old priority.
-                // This must happen before the Contains check below, or the stale instance would be
-                // removed.
-                if (skillData.skillKey == SkillEnum.Skill01_NormalAttack)
+                // After ResetEquipmentState rebuilds skillList with new SkillData instances, every
+                // entry is swapped for the new instance with the same skill key and keeps its old
+                // priority.
+                foreach (var item in adventurer.skillList)
                 {
-                    foreach (var item in adventurer.skillList)
+                    if (item.skillKey == skillData.skillKey)
                     {
-                        if (item.skillKey == SkillEnum.Skill01_NormalAttack)
-                        {
-                            BattleSystem.Instance.adventurersAutoSkillTables[adventurer][i] = item;
-                            // Uses the stale skillData as the key. This throws if the skill was
-                            // never given a priority in skillPriorityDict.
-                            var temp = BattleSystem.Instance.skillPriorityDict[skillData];
-                            BattleSystem.Instance.skillPriorityDict.Remove(skillData);
-                            BattleSystem.Instance.skillPriorityDict[item] = temp;
-                        }
+                        BattleSystem.Instance.adventurersAutoSkillTables[adventurer][i] = item;
+                        // Uses the stale skillData as the key. This throws if the skill was
+                        // never given a priority in skillPriorityDict.
+                        var temp = BattleSystem.Instance.skillPriorityDict[skillData];
+                        BattleSystem.Instance.skillPriorityDict.Remove(skillData);
+                        BattleSystem.Instance.skillPriorityDict[item] = temp;
                     }
                 }
-                // This checks the stale entry, not the replacement. Any auto skill whose exact
-                // instance is no longer in the adventurer's skill list is dropped.
+                // An entry that was swapped is no longer in the table, so removing its stale
+                // instance does nothing. Only an entry with no new instance (the skill of
+                // equipment that was taken off) is dropped.
                 if (!adventurer.skillList.Contains(skillData))
                 {
                     BattleSystem.Instance.RemoveAutoSkill(adventurer, skillData);

@@ -40,7 +40,7 @@ namespace Alchemy
             if (key == null) return false;
             if (!GameProgressSystem.Instance.GameProgressDict.ContainsKey(key)) return false;
 
-            // BoolTrue matches the exact text of true ("True"). Any other text falls through and
+            // Bool matches the exact text of true ("True"). Any other text falls through and
             // fails.
             if (type == GameProgressConditionEnum.Bool)
             {

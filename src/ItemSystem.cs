@@ -66,10 +66,12 @@ namespace Alchemy
         {
             Item newItem = new Item();
             newItem.itemID = itemID;
-            // Tags, elements and attributes come from the config first, and the random quality is
-            // set afterwards.
+            // Tags and elements come from the config first, and the random quality is set
+            // afterwards. The attributes are rebuilt once the quality is known, since their extra
+            // part scales with it.
             newItem.PraseDataFromConfig(itemID);
             SetItemRandomData(newItem, quality, newPropertyTypeRG,propertyLevelTable);
+            newItem.UpdateAttr();
             // Total is added after the config tags. AddTag skips duplicates.
             newItem.AddTag(Item.TagEnum.Total);
 

@@ -49,7 +49,7 @@ namespace Alchemy.Tests
             Assert.DoesNotContain(first, ItemSystem.Instance.GetBagList());
 
             Click(View + "rootTeam/rootCharactor (1)/btnDetail");
-            Assert.Equal("120", Text(Info + "rootAttrs/1/textValue"));
+            Assert.Equal("135", Text(Info + "rootAttrs/1/textValue"));
             Assert.Equal("15", Text(Info + "rootAttrs/5/textValue"));
             Click(Info + "scrollSkill/content/tempSkill(Clone)/btnClick");
             Assert.Equal("普通攻击", Text(Info + "rootSkillInfo/textSkillTitle"));
@@ -61,6 +61,7 @@ namespace Alchemy.Tests
             Click(Slot3 + "btnClickBoard");
             Click(View + "rootMenu/rootEquipMenu/btnEquipDetail");
             Assert.Equal("青布法衣", Text(View + "rootEquipDetail/itemDetailView/textName"));
+            Assert.Equal("35", Text(View + "rootEquipDetail/itemDetailView/rootResultAttr/0/textNum"));
             Click(View + "rootEquipDetail/btnEquipDetailBG");
             Click(Slot3 + "btnClickBoard");
             Click(View + "rootMenu/rootEquipMenu/btnEquipChange");
@@ -151,17 +152,28 @@ namespace Alchemy.Tests
         }
 
         [Fact]
-        public void EquipChangeKeepsTheNormalAttacksAutoPriority()
+        public void ExplorationEndAndEquipChangesKeepAutoSkillsAndPrioritiesAndDropTakenOffOnes()
         {
-            OpenAdventurerView();
-            var lin = ExplorationSystem.Instance.GetAdventurer(0);
-            BattleSystem.Instance.ChangePriority(BattleSystem.Instance.adventurersAutoSkillTables[lin][0], SkillPriorityEnum.Passive);
-            AddToBag(2101);
-            Click(Slot3 + "btnClickBoard");
+            NewGame();
+            var su = ExplorationSystem.Instance.GetAdventurer(1);
+            var table = BattleSystem.Instance.adventurersAutoSkillTables[su];
+            BattleSystem.Instance.AddAutoSkill(su, su.skillList.Single(s => s.GetShortName() == "水愈"));
+            BattleSystem.Instance.ChangePriority(table[0], SkillPriorityEnum.Passive);
+            BattleSystem.Instance.ChangePriority(table[1], SkillPriorityEnum.Mandatory);
+            EndExploration();
+            const string slot = View + "rootTeam/rootCharactor (2)/rootItem/rootEquip (3)/";
+            AddToBag(2101).skillDatas.Add(new SkillData { skillKey = SkillEnum.Skill03_RedLotus, level = 1 });
+            Click(slot + "btnClickBoard");
             PickFromBag(1);
-            var attack = BattleSystem.Instance.adventurersAutoSkillTables[lin].Single();
-            Assert.Contains(attack, lin.skillList);
-            Assert.Equal(SkillPriorityEnum.Passive, BattleSystem.Instance.skillPriorityDict[attack]);
+            BattleSystem.Instance.AddAutoSkill(su, su.skillList.Single(s => s.skillKey == SkillEnum.Skill03_RedLotus));
+            Assert.Equal(3, table.Count);
+
+            Click(slot + "btnClickBoard");
+            Click(View + "rootMenu/rootEquipMenu/btnEquipChange");
+            Click(Bag + "btnNoItem");
+            Assert.Equal(new[] { "攻击", "水愈" }, table.Select(s => s.GetShortName()));
+            Assert.All(table, skill => Assert.Contains(skill, su.skillList));
+            Assert.Equal(new[] { SkillPriorityEnum.Passive, SkillPriorityEnum.Mandatory }, table.Select(s => BattleSystem.Instance.skillPriorityDict[s]));
         }
     }
 }
