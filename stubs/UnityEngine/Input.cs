@@ -15,6 +15,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<KeyCode, float> keysHeldUntil = new Dictionary<KeyCode, float>();
         static bool buttonUp;
+        static Vector3 lastMousePosition;
         internal static GameObject hovered;
         internal static readonly List<Action> pending = new List<Action>();
 
@@ -22,7 +23,10 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => button == 0 && buttonUp;
         public static bool GetKey(KeyCode key) => keysHeldUntil.TryGetValue(key, out float until) && Time.time <= until + 0.0001f;
-        public static float GetAxis(string axisName) => 0f;
+
+        /// <summary>"Mouse X" and "Mouse Y": how far the pointer moved this frame.</summary>
+        public static float GetAxis(string axisName) =>
+            axisName == "Mouse X" ? mousePosition.x - lastMousePosition.x : axisName == "Mouse Y" ? mousePosition.y - lastMousePosition.y : 0f;
 
         internal static void Reset()
         {
@@ -30,7 +34,7 @@ namespace UnityEngine
             buttonUp = false;
             hovered = null;
             pending.Clear();
-            mousePosition = Vector3.zero;
+            mousePosition = lastMousePosition = Vector3.zero;
         }
 
         internal static void HoldKey(KeyCode key, float seconds) => keysHeldUntil[key] = Time.time + seconds;
@@ -46,7 +50,7 @@ namespace UnityEngine
             if (hovered) Engine.SendMouse(hovered, "OnMouseOver");
         }
 
-        internal static void EndFrame() { buttonUp = false; }
+        internal static void EndFrame() { buttonUp = false; lastMousePosition = mousePosition; }
     }
 
     public static partial class Engine

@@ -137,6 +137,16 @@ namespace Alchemy.Tests
         }
 
         [Fact]
+        public void DragOnBackgroundTurnsCamera()
+        {
+            NewGame();
+            MeetWolf();
+            var before = Camera.main.transform.eulerAngles;
+            Engine.Drag(Find(View + "/emptyClickBoard"), Wolf.GetEntity().gameObject);
+            Assert.NotEqual(before, Camera.main.transform.eulerAngles);
+        }
+
+        [Fact]
         public void SecondClickOnSelectedCharacterOpensItsInfoAndBackgroundClosesIt()
         {
             NewGame();
