@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Alchemy;
 using UnityEngine;
@@ -11,15 +12,18 @@ namespace Alchemy.Tests
 {
     /// <summary>
     /// Loads the main scene through the game's own start, with an empty persistent data folder of
-    /// its own, and plays the user's clicks as the Player does.
+    /// its own, and plays the user's clicks as the Player does. An error or exception logged while
+    /// the test runs fails it.
     /// </summary>
     public abstract class Scene : IDisposable
     {
         protected readonly string dataFolder = Path.Combine(Path.GetTempPath(), "alchemy-tests-" + Guid.NewGuid().ToString("N"));
+        readonly List<string> logged = new List<string>();
 
         protected Scene()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataFolder);
+            Application.logMessageReceived += Record;
             Load();
         }
 
@@ -29,9 +33,16 @@ namespace Alchemy.Tests
             Engine.Step();
         }
 
+        void Record(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception) logged.Add(condition + "\n" + stackTrace);
+        }
+
         public void Dispose()
         {
+            Application.logMessageReceived -= Record;
             if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+            if (logged.Count > 0) Assert.Fail("logged while the test ran:\n" + string.Join("\n", logged));
         }
 
         protected static GameObject Find(string path) => Engine.Find(path) ?? throw new ArgumentException("no such object: " + path);
