@@ -70,8 +70,6 @@ namespace DG.Tweening
         }
     }
 
-    public class Tweener : Tween { }
-
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
@@ -138,7 +136,7 @@ namespace DG.Tweening
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorMax(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) =>
             Make<Vector2, VectorOptions>(target, () => target.anchorMax, v => target.anchorMax = v, endValue, duration, (a, b, t) => Lerp(a, b, t), (a, b) => Step(a, b));
 
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) =>
+        public static TweenerCore<Vector2, Vector2, VectorOptions> DOSizeDelta(this RectTransform target, Vector2 endValue, float duration) =>
             Make<Vector2, VectorOptions>(target, () => target.sizeDelta, v => target.sizeDelta = v, endValue, duration, (a, b, t) => Lerp(a, b, t), (a, b) => Step(a, b));
 
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration) =>
@@ -146,7 +144,7 @@ namespace DG.Tweening
                 (a, b, t) => new Color(a.r, a.g, a.b, a.a + (b.a - a.a) * t), (a, b) => new Color(a.r, a.g, a.b, b.a + (b.a - a.a)));
 
         /// <summary>Stops every tween of this target where it stands.</summary>
-        public static int DOKill(this Component target, bool complete = false) => DOTweenComponent.Kill(target);
+        public static int DOKill(this Component target) => DOTweenComponent.Kill(target);
     }
 
     /// <summary>The hidden object whose Update advances every tween, as DOTween's own does.</summary>
@@ -180,7 +178,7 @@ namespace DG.Tweening
 
 namespace DG.Tweening.Core
 {
-    public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct { }
+    public class TweenerCore<T1, T2, TPlugOptions> : Tween where TPlugOptions : struct { }
 }
 
 namespace DG.Tweening.Core.Easing

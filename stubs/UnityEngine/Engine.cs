@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop: loads a scene (made whole, then woken), steps fixed frames
-// (Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, destroys) and keeps
-// the lifecycle messages (Awake, OnEnable, OnDisable, OnDestroy) as Unity orders them. An exception
+// (Start, FixedUpdate, Update, coroutines, Invoke, end of frame, destroys) and keeps
+// the lifecycle messages (Awake, OnEnable, OnDisable) as Unity orders them. An exception
 // in a script is logged, as Unity's console shows it, and play goes on. Written for this project.
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace UnityEngine
             foreach (var root in new List<GameObject>(roots)) Collect(root.transform, all);
             foreach (var mb in all)
             {
-                Cloner.Materialize(mb);
+                Serialization.Materialize(mb);
                 Placeholders.Fill(mb);
             }
             foreach (var root in new List<GameObject>(roots)) Wake(root.transform);
@@ -167,7 +167,6 @@ namespace UnityEngine
             Input.DispatchPointer();
             foreach (var mb in Live()) if (mb.started && IsRunning(mb)) SendMessage(mb, "Update");
             Scheduler.AfterUpdate();
-            foreach (var mb in Live()) if (mb.started && IsRunning(mb)) SendMessage(mb, "LateUpdate");
             Scheduler.EndOfFrame();
             FlushDestroyed();
             Input.EndFrame();
@@ -230,7 +229,7 @@ namespace UnityEngine
             foreach (var child in t.children) MarkDestroyed(child);
             foreach (var c in t.gameObject.components)
             {
-                if (c is MonoBehaviour mb) { Scheduler.StopAll(mb); if (mb.awoken) SendMessage(mb, "OnDestroy"); }
+                if (c is MonoBehaviour mb) Scheduler.StopAll(mb);
                 c.destroyed = true;
             }
             t.gameObject.destroyed = true;

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, O = 111, P = 112 }
+    public enum KeyCode { O = 111, P = 112 }
 
     public static class Input
     {

@@ -33,7 +33,6 @@ namespace UnityEngine
         {
             return (T)Cloner.Instantiate(original, parent);
         }
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
         /// <summary>Destroyed at the end of the current frame.</summary>
         public static void Destroy(Object obj) => Engine.DestroyLater(obj);
@@ -46,7 +45,6 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         readonly RectTransform rectTransform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -129,7 +127,6 @@ namespace UnityEngine
         public override string name { get => owner.name; set => owner.name = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
     }
 
@@ -164,7 +161,6 @@ namespace UnityEngine
             return Scheduler.Start(this, (IEnumerator)method.Invoke(this, null));
         }
         public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, routine);
-        public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, routine);
         public void StopAllCoroutines() => Scheduler.StopAll(this);
 
         public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time);
@@ -173,7 +169,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type);

@@ -17,7 +17,7 @@ namespace UnityEngine
         internal static void BeginFrame() { time += deltaTime; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Log, Exception }
 
     public static class Debug
     {

@@ -92,7 +92,6 @@ namespace UnityEngine
         public static void EndOfFrame() => Resume(true);
 
         public static void Stop(MonoBehaviour owner, IEnumerator routine) => running.RemoveAll(c => c.owner == owner && c.routine == routine);
-        public static void Stop(MonoBehaviour owner, Coroutine routine) => running.Remove(routine);
         public static void StopAll(MonoBehaviour owner) => running.RemoveAll(c => ReferenceEquals(c.owner, owner));
 
         public static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, Time.time + time));

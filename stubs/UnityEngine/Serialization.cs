@@ -215,7 +215,5 @@ namespace UnityEngine
             }
             return go.transform;
         }
-
-        public static void Materialize(Object target) => Serialization.Materialize(target);
     }
 }

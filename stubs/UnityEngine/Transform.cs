@@ -14,7 +14,7 @@ namespace UnityEngine
         [SerializeField] Vector3 localEulerValue;
         [SerializeField] Vector3 localScaleValue = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public int childCount => children.Count;
 
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }

@@ -58,7 +58,6 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
         float Range(int axis) => content.sizeDelta[axis] - ((RectTransform)transform).sizeDelta[axis];
@@ -79,7 +78,7 @@ namespace UnityEngine.UI
         {
             var p = content.localPosition;
             if (horizontal) p.x += eventData.delta.x;
-            if (vertical) p.y += eventData.delta.y;
+            p.y += eventData.delta.y;
             content.localPosition = p;
             onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
         }
