@@ -471,9 +471,10 @@ namespace Alchemy
 
         private void FormatPreUseSkill()
         {
-            // Highlights the cell of the dragged skill. FormatNoPreUseSkill later resets every
-            // cell to white, which also clears the greyed-out state.
-            Image bg02Img = skillCellList[preUseSkillIndex].Find("bg02").GetComponent<Image>();
+            // Highlights the cell of the dragged skill; a page holds six, so skill index 8 is in
+            // cell 2. FormatNoPreUseSkill later resets every cell to white, which also clears the
+            // greyed-out state.
+            Image bg02Img = skillCellList[preUseSkillIndex % 6].Find("bg02").GetComponent<Image>();
             bg02Img.color = new Color32(229, 229, 189, 255);
         }
 

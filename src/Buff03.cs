@@ -21,14 +21,18 @@ namespace Alchemy
 
         public override void OnRoundStart(CharacterComponent character, ref bool waitInRoundStart)
         {
-            // Counts down first, so leftRound 1 freezes the current round and then removes the
-            // buff in the same call.
+            // Counts down first; removal waits until round end, so leftRound 1 still freezes the
+            // current round.
             leftRound--;
             // These handlers are subscribed every round start and never unsubscribed in this
             // class.
             BattleSystem.Instance.UnActionableFunBeforeWait += UnactionableStart;
             BattleSystem.Instance.UnActionableFunAfterWait += UnactionableEnd;
             BattleSystem.Instance.UpdateBuff(character);
+        }
+
+        public override void OnRoundEnd(CharacterComponent character)
+        {
             if (leftRound <= 0)
             {
                 character.RemoveBuff(this);

@@ -195,6 +195,31 @@ namespace Alchemy.Tests
         }
 
         [Fact]
+        public void MixWithMoreThanFourSkillsAndEffectsKeepsTheFourChosen()
+        {
+            Open("tempMap(Clone)#2", false, Made(1009, 20), Made(1009, 20), Made(1007, 50), Made(1007, 50));
+            Choose(); Next();
+            ClickLoop("");
+            Choose();
+            ClickLoop("#2");
+            Choose(); Choose();
+            Click(A + "alchemyLoopView/btnMix");
+            const string Cells = A + "rootMix/alchemyMixSelectView/rootSkillAndEffect/tempEffect(Clone)";
+            Assert.StartsWith("补给", Find(Cells + "#5").GetComponentInChildren<Text>().text);
+            foreach (var cell in new[] { "#5", "#2", "#3", "#4", "" }) Click(Cells + cell);
+            Assert.Equal("功用 4/4", Text(A + "rootMix/alchemyMixSelectView/textEffectTitle"));
+            Assert.Empty(Bag);
+            Click(A + "rootMix/alchemyMixSelectView/btnConfirm");
+            Assert.Equal(2, Bag.Count);
+            Assert.All(Bag, made =>
+            {
+                Assert.Equal(new[] { SkillEnum.Skill09_Acupuncture, SkillEnum.Skill10_FireFly, SkillEnum.Skill11_ArmourDissolve }, made.skillDatas.ConvertAll(s => s.skillKey));
+                Assert.All(made.skillDatas, s => Assert.Equal("2", s.paramDict["maxTime"]));
+                Assert.Equal(ItemEffectEnum.Effect01_Supply, Assert.Single(made.effectDatas).type);
+            });
+        }
+
+        [Fact]
         public void ImproveRestoresTheBaseItemsGradesAndExitGivesEverythingBack()
         {
             AfterFirstExploration();

@@ -85,7 +85,7 @@ namespace Alchemy.Tests
         }
 
         [Fact]
-        public void ShieldTakesResistedDamageBeforeHealth()
+        public void ShieldsTakeDamageBeforeHealth()
         {
             NewGame();
             MeetWolf();
@@ -96,6 +96,64 @@ namespace Alchemy.Tests
             Assert.Equal(40, Wolf.attribute.health);
             Assert.InRange(100 - Wolf.attribute.sheild, attack * 0.5f * 0.925f, attack * 0.5f * 1.075f);
             Assert.Contains("40/40+" + (int)Wolf.attribute.sheild, Texts(View + "/rootHeadBoard"));
+
+            // 苏瑶's 霜寒体 makes her a shield as her round starts: 5 + 1% of max health + 10% of heal.
+            Engine.Run(1);
+            var su = Member("苏瑶");
+            float made = 5 + 0.01f * su.attribute.maxHealth + 0.1f * su.attribute.heal;
+            float shield = su.attribute.sheild;
+            Assert.InRange(shield, made * 0.925f, made * 1.075f);
+            Battle.DamageSettle(su, 50, DamageType.Primary);
+            Assert.Equal(0, su.attribute.sheild);
+            Assert.InRange(su.attribute.health, 80 - 50 * 1.075f + shield, 80 - 50 * 0.925f + shield);
+        }
+
+        [Fact]
+        public void LimitedUseSkillOnThePageTwoCellStopsAfterMaxTime()
+        {
+            NewGame();
+            var supply = ItemSystem.Instance.InitNewItem(3001, 20);
+            foreach (var grade in AlchemySystem.Instance.loopMapDicts[2].alchemyLoops[1].effectGrades)
+                if (grade.gradeType == EffectGradeEnum.SkillData) supply.AddSkillDataFromEffectGrade(grade.skillData);
+            ExplorationSystem.Instance.PutOnEquip(supply, 1, 5);
+            var su = ExplorationSystem.Instance.GetAdventurer(1);
+            var dissolve = su.skillList.Find(s => s.skillKey == SkillEnum.Skill11_ArmourDissolve);
+            Battle.AddAutoSkill(su, dissolve);
+            Battle.ChangePriority(dissolve, BattleSystem.SkillPriorityEnum.Mandatory);
+            MeetWolf();
+            Wolf.attribute.health = Wolf.attribute.maxHealth = 1000;
+            ReleaseSkill(0, Wolf);
+            Engine.Run(1);
+            Click(View + "/rootSkillFrame/btnNextSkillPage");
+            ReleaseSkill(0, Wolf);      // the seventh of 苏瑶's skills, 解甲
+            Assert.Equal("苏瑶使用解甲术壹", Text(View + "/rootActingText/textActing"));
+            Assert.Equal(-3, Wolf.attribute.primaryResistance);     // 30 off a resistance of 0 counts a tenth
+
+            Click(View + "/btnAutoFight");
+            Engine.Run(30);
+            Assert.Equal(2, Member("苏瑶").SkillRecord.FindAll(r => r.skillData == dissolve).Count);
+            Assert.Equal("0", dissolve.paramDict["leftTime"]);
+        }
+
+        [Fact]
+        public void FreezeSkipsEveryRoundItLasts()
+        {
+            NewGame();
+            MeetWolf();
+            Wolf.attribute.health = Wolf.attribute.maxHealth = 1000;
+            var freeze = BuffBase.CreateBuff(BuffEnum.Buff03_Freeze);
+            freeze.SetParam(new Dictionary<string, string> { ["leftRound"] = "2" });
+            Wolf.AddBuff(freeze);
+            Click(View + "/btnAutoFight");
+            var words = new List<string>();
+            for (int i = 0; i < 600 && Wolf.SkillRecord.Count == 0; i++)
+            {
+                Engine.Run(0.1f);
+                string word = Text(View + "/rootActingText/textActing");
+                if (words.Count == 0 || words[words.Count - 1] != word) words.Add(word);
+            }
+            Assert.Equal(2, words.FindAll(word => word == "野狼处于冻结中").Count);
+            Assert.DoesNotContain(freeze, Wolf.buffList);
         }
 
         [Fact]
@@ -128,6 +186,7 @@ namespace Alchemy.Tests
             NewGame();
             MeetWolf();
             Wolf.attribute.health = Wolf.attribute.maxHealth = 1000;
+            Wolf.attribute.attack = 100;
             foreach (var member in Battle.battleData.groupA) member.attribute.health = 1;
             Click(View + "/btnAutoFight");
             RunUntilBattleEnds();
