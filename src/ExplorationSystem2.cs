@@ -930,12 +930,12 @@ namespace Alchemy
                 if (item != null)
                     item.EquipPutOnCallback(this);
             }
+            // Equipment changes restore full health, which the properties then adjust.
+            attribute.health = attribute.maxHealth;
             for (int i = 0; i < bestProperty.Count; i++)
             {
                 bestProperty[i].PutOnCallback(this);
             }
-            // Equipment changes restore full health.
-            attribute.health = attribute.maxHealth;
         }
 
 

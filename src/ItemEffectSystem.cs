@@ -553,9 +553,9 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackPrimary01"))
+            if (amountType == DamageType.Primary && caster.CommonCBParams.ContainsKey("Property.AttackPrimary01"))
             {
-                int level = int.Parse(target.CommonCBParams["Property.AttackPrimary01"]);
+                int level = int.Parse(caster.CommonCBParams["Property.AttackPrimary01"]);
                 amount = amount * (param01[level - 1] + 1);
             }
         }
@@ -628,9 +628,9 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackFire01"))
+            if (amountType == DamageType.Fire && caster.CommonCBParams.ContainsKey("Property.AttackFire01"))
             {
-                int level = int.Parse(target.CommonCBParams["Property.AttackFire01"]);
+                int level = int.Parse(caster.CommonCBParams["Property.AttackFire01"]);
                 amount = amount * (param01[level - 1] + 1);
             }
         }
@@ -671,9 +671,9 @@ namespace Alchemy
             {
                 return;
             }
-            if (amountType == DamageType.Primary && target.CommonCBParams.ContainsKey("Property.AttackWater01"))
+            if (amountType == DamageType.Water && caster.CommonCBParams.ContainsKey("Property.AttackWater01"))
             {
-                int level = int.Parse(target.CommonCBParams["Property.AttackWater01"]);
+                int level = int.Parse(caster.CommonCBParams["Property.AttackWater01"]);
                 amount = amount * (param01[level - 1] + 1);
             }
         }

@@ -37,13 +37,13 @@ namespace Alchemy
         {
             // Only the call with isTarget false changes the amount.
             if (isTarget) return;
-            if(amountType == DamageType.Primary)
+            if(amountType == DamageType.Air)
             {
-                if (target.CommonCBParams.ContainsKey("Property.AttackWater01"))
+                if (caster.CommonCBParams.ContainsKey("Property.AttackWater01"))
                 {
-                    // The level is read from the target's parameter map. int.Parse throws if the
+                    // The level is read from the caster's parameter map. int.Parse throws if the
                     // stored text is not an integer.
-                    int level = int.Parse( target.CommonCBParams["Property.AttackWater01"]);
+                    int level = int.Parse( caster.CommonCBParams["Property.AttackWater01"]);
                     // At level 4 the amount is multiplied by 1.5.
                     amount *= (param01[level-1] + 1);
                 }

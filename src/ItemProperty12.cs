@@ -37,11 +37,11 @@ namespace Alchemy
         {
             // Only the call with isTarget false changes the amount.
             if (isTarget) return;
-            if (amountType == DamageType.Primary)
+            if (amountType == DamageType.Thunder)
             {
-                if (target.CommonCBParams.ContainsKey("Property.AttackWater01"))
+                if (caster.CommonCBParams.ContainsKey("Property.AttackWater01"))
                 {
-                    int level = int.Parse(target.CommonCBParams["Property.AttackWater01"]);
+                    int level = int.Parse(caster.CommonCBParams["Property.AttackWater01"]);
                     // At level 2 the amount is multiplied by 1.2.
                     amount *= (param01[level - 1] + 1);
                 }

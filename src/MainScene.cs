@@ -144,6 +144,8 @@ namespace Alchemy
             Nest(explorationMapView, "rootTip", "tipView", "textTipCountDown");
             Nest(viewManager.alchemyView, "rootMix", "itemDetailView", "alchemyMixSelectView", "btnDetailBG");
             Nest(viewManager.alchemyView, "rootInputLimit", "textInput");
+            Nest(viewManager.alchemyView.alchemyMixSelectView, "part01", "textEffectTitle", "rootSkillAndEffect");
+            Nest(viewManager.alchemyView.alchemyMixSelectView, "part02", "textPropertyTitle", "rootProperty");
             var alchemyLoopView = viewManager.alchemyView.alchemyLoopView;
             Nest(alchemyLoopView, "baseMaterialView", "textBaseMaterialTip", "tempMaterial", "rootMaterial", "btnNext", "baseItem");
             Nest(alchemyLoopView, "rootEffectGrade", "tempEffectGrade");

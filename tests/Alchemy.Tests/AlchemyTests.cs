@@ -182,9 +182,9 @@ namespace Alchemy.Tests
                 Made(1001, 20, ItemPropertyEnum.AttackPrimary01, ItemPropertyEnum.AttackFire01));
             Choose(); Choose(); Next();
             Click(A + "alchemyLoopView/btnMix");
-            const string Cells = A + "rootMix/alchemyMixSelectView/rootProperty/tempProperty(Clone)";
+            const string Cells = A + "rootMix/alchemyMixSelectView/part02/rootProperty/tempProperty(Clone)";
             foreach (var cell in new[] { "#5", "#2", "#3", "#4", "" }) Click(Cells + cell);
-            Assert.Equal("特性 4/4", Text(A + "rootMix/alchemyMixSelectView/textPropertyTitle"));
+            Assert.Equal("特性 4/4", Text(A + "rootMix/alchemyMixSelectView/part02/textPropertyTitle"));
             Assert.Empty(Bag);
             Click(A + "rootMix/alchemyMixSelectView/btnConfirm");
             var made = Assert.Single(Bag);
@@ -197,17 +197,18 @@ namespace Alchemy.Tests
         [Fact]
         public void MixWithMoreThanFourSkillsAndEffectsKeepsTheFourChosen()
         {
-            Open("tempMap(Clone)#2", false, Made(1009, 20), Made(1009, 20), Made(1007, 50), Made(1007, 50));
+            Open("tempMap(Clone)#2", false, Made(1009, 20, ItemPropertyEnum.Sheild01), Made(1009, 20), Made(1007, 50), Made(1007, 50));
             Choose(); Next();
             ClickLoop("");
             Choose();
             ClickLoop("#2");
             Choose(); Choose();
             Click(A + "alchemyLoopView/btnMix");
-            const string Cells = A + "rootMix/alchemyMixSelectView/rootSkillAndEffect/tempEffect(Clone)";
+            const string Cells = A + "rootMix/alchemyMixSelectView/part01/rootSkillAndEffect/tempEffect(Clone)";
             Assert.StartsWith("补给", Find(Cells + "#5").GetComponentInChildren<Text>().text);
+            Assert.False(Find(A + "rootMix/alchemyMixSelectView").GetComponent<AlchemyMixSelectView>().rootProperty.GetChild(0).gameObject.activeInHierarchy);
             foreach (var cell in new[] { "#5", "#2", "#3", "#4", "" }) Click(Cells + cell);
-            Assert.Equal("功用 4/4", Text(A + "rootMix/alchemyMixSelectView/textEffectTitle"));
+            Assert.Equal("功用 4/4", Text(A + "rootMix/alchemyMixSelectView/part01/textEffectTitle"));
             Assert.Empty(Bag);
             Click(A + "rootMix/alchemyMixSelectView/btnConfirm");
             Assert.Equal(2, Bag.Count);

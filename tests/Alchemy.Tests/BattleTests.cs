@@ -136,6 +136,26 @@ namespace Alchemy.Tests
         }
 
         [Fact]
+        public void AttackPropertyRaisesItsOwnDamageTypeAndLowersHealth()
+        {
+            NewGame();
+            var sword = ItemSystem.Instance.InitNewItem(2001, 20);
+            sword.properties.Clear();
+            sword.AddProperty(new Item.Property { type = ItemPropertyEnum.AttackThunder01, level = 2 });     // 静磁二
+            ExplorationSystem.Instance.PutOnEquip(sword, 0, 0);
+            MeetWolf();
+            Assert.Contains("90/100", Texts(View + "/rootHeadBoard"));
+            Wolf.attribute.health = Wolf.attribute.maxHealth = 1000;
+            var lin = Member("林青");
+            float raised = lin.attribute.attack * 0.8f * 1.2f;
+            ReleaseSkill(2, Wolf);      // 奔雷咒, Thunder at 0.8 of attack
+            Assert.InRange(1000 - Wolf.attribute.health, raised * 0.925f, raised * 1.075f);
+            float health = Wolf.attribute.health;
+            Battle.DamageSettle(Wolf, lin.skillList[0], lin, 100, DamageType.Primary);     // a normal attack's type
+            Assert.InRange(health - Wolf.attribute.health, 92.5f, 107.5f);
+        }
+
+        [Fact]
         public void FreezeSkipsEveryRoundItLasts()
         {
             NewGame();
