@@ -67,8 +67,11 @@ namespace Alchemy
             for(int i=0;i< curActionKeys.Count;i++)
             {
                 string key = curActionKeys[i];
-                // Unlike RunActionState, this indexes the config directly and throws if a listed
-                // key has no config asset.
+                // As in RunActionState, a key with no config asset is skipped.
+                if (!actionStateConfig.ContainsKey(key))
+                {
+                    continue;
+                }
                 ConfigActionState confActionState= actionStateConfig[key];
                 // States flagged noCountdownOfRemove stay until something writes an
                 // "EndActionState" entry into their data; timed states leave when CurTime reaches

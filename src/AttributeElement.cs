@@ -39,8 +39,7 @@ namespace Alchemy
         }
 
         /// <summary>
-        /// Never returns 0 for two non-null elements, even of the same type. Equal types compare as
-        /// 1 in both directions, so equal-type order after a sort is not defined.
+        /// Orders by type; two elements of the same type compare as 0.
         /// </summary>
         public int CompareTo(AttributeElement attr)
         {
@@ -53,10 +52,11 @@ namespace Alchemy
             {
                 return -1;
             }
-            else
+            else if (this.type > attr.type)
             {
                 return 1;
             }
+            return 0;
         }
     }
 }

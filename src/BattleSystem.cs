@@ -219,14 +219,18 @@ namespace Alchemy
         /// <param name="characterComponent"></param>
         private void RemoveCharator(CharacterComponent characterComponent)
         {
-            characterList.Remove(characterComponent);
+            // A body kept on the field by SetCharacterDead has already left the lists and the view.
+            bool onList = characterList.Remove(characterComponent);
             characterRoadDict.Remove(characterComponent);
             characterSpeedDict.Remove(characterComponent);
             characterQueue.Remove(characterComponent);
             // The grid entry is set to null and kept, because other code indexes mapCharaterDict
             // by position and expects the key to be present.
             mapCharaterDict[characterComponent.GetSelfLogicPos()] = null;
-            battleSceneView.RemoveCharacter(characterComponent);
+            if (onList)
+            {
+                battleSceneView.RemoveCharacter(characterComponent);
+            }
             groupB.Remove(characterComponent);
             groupA.Remove(characterComponent);
             // Only group 0 characters get BattleEndCallback, here, once: when they leave the
@@ -264,6 +268,12 @@ namespace Alchemy
             battleSceneView.RemoveCharacter(character);
             groupB.Remove(character);
             groupA.Remove(character);
+            // As in RemoveCharator: the acting character has left the queue, so the next round
+            // takes the head as it stands.
+            if (characterInAction == character)
+            {
+                characterInAction = null;
+            }
         }
         /// <summary>
         /// 允许角色复活，将角色移入战斗
@@ -292,6 +302,15 @@ namespace Alchemy
         /// </summary>
         public void EndBattle()
         {
+            // Bodies kept on the field by SetCharacterDead are not in characterList; they are
+            // removed and destroyed too.
+            foreach (var body in new List<CharacterComponent>(mapCharaterDict.Values))
+            {
+                if (body != null && !characterList.Contains(body))
+                {
+                    RemoveCharator(body);
+                }
+            }
             // Walks backwards because RemoveCharator removes each character from characterList
             // during the loop.
             for (int i = characterList.Count - 1; i >= 0; i--)
@@ -1241,15 +1260,15 @@ namespace Alchemy
             {
                 if (skill.targetType == SkillBase.TargetTypeEnum.MultiEnemy || skill.targetType == SkillBase.TargetTypeEnum.MultiPartner)
                 {
-                    // Under AOE, a grid in the hover area flips between Select and CanSelect on
-                    // each update, and grids outside it go back to CanSelect.
+                    // Under AOE, a selectable grid in the hover area becomes Select and stays so
+                    // while it is in the area; grids outside it go back to CanSelect.
                     if (selectAOEPosList != null && selectAOEPosList.Contains(gridPos) && gridStateDict[gridPos] == GridStateEnum.CanSelect)
                     {
                         gridStateDict[gridPos] = GridStateEnum.Select;
                     }
                     else if (selectAOEPosList != null && selectAOEPosList.Contains(gridPos) && gridStateDict[gridPos] == GridStateEnum.Select)
                     {
-                        gridStateDict[gridPos] = GridStateEnum.CanSelect;
+                        continue;
                     }
                     else if (gridStateDict[gridPos] == GridStateEnum.Select)
                     {
@@ -1689,6 +1708,7 @@ namespace Alchemy
             private List<float> damageTransRate;
             private List<float> damageOriTransRate;
             private float finalAcceptRate;
+            private bool passing;       // true while this block hands damage on to its guards
 
             public ProtectBlock(CharacterComponent character)
             {
@@ -1701,8 +1721,8 @@ namespace Alchemy
             }
 
             /// <summary>
-            /// Recurses through guard blocks with no visited set, so two characters guarding each
-            /// other keep calling each other without end.
+            /// Recurses through guard blocks. A block reached again while it is still handing damage
+            /// on (two characters guarding each other) keeps its share and passes nothing further.
             /// </summary>
             public void AddDamege(Dictionary<CharacterComponent, float> damageDict, float damage)
             {
@@ -1715,10 +1735,16 @@ namespace Alchemy
                 // guard's transfer rate on to that guard. Example: 100 damage, accept rate 0.6 and
                 // one guard at 0.5 gives 60 kept and 50 passed to the guard.
                 damageDict[character] += damage * finalAcceptRate;
+                if (passing)
+                {
+                    return;
+                }
+                passing = true;
                 for (int i = 0; i < guards.Count; i++)
                 {
                     guards[i].AddDamege(damageDict, damage * damageTransRate[i]);
                 }
+                passing = false;
             }
 
             public void DeltGuard(ProtectBlock guard)
@@ -1787,12 +1813,13 @@ namespace Alchemy
 
             public void GetTotalGuardList(List<CharacterComponent> guardList)
             {
-                // The Contains check stops the same character from being listed twice when several
-                // chains share it.
-                if (!guardList.Contains(character))
+                // A character already listed is not walked again, so chains that share it, or guard
+                // each other, are listed once.
+                if (guardList.Contains(character))
                 {
-                    guardList.Add(character);
+                    return;
                 }
+                guardList.Add(character);
                 foreach (var guard in guards)
                 {
                     guard.GetTotalGuardList(guardList);

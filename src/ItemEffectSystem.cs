@@ -445,7 +445,8 @@ namespace Alchemy
 
         private void HealAdjustFun(SkillData skillData, CharacterComponent target, CharacterComponent caster, ref float amount, ref HealType amountType, bool isTarget)
         {
-            if (isTarget)
+            // Runs as the healed target, the holder.
+            if (!isTarget)
             {
                 return;
             }
@@ -481,13 +482,14 @@ namespace Alchemy
 
         private void HealAdjustFun(SkillData skillData, CharacterComponent target, CharacterComponent caster, ref float amount, ref HealType amountType, bool isTarget)
         {
-            if (!isTarget)
+            // Runs as the healer, the holder.
+            if (isTarget)
             {
                 return;
             }
-            if (amountType == HealType.health && target.CommonCBParams.ContainsKey("Property.Heal02"))
+            if (amountType == HealType.health && caster.CommonCBParams.ContainsKey("Property.Heal02"))
             {
-                int level = int.Parse(target.CommonCBParams["Property.Heal02"]);
+                int level = int.Parse(caster.CommonCBParams["Property.Heal02"]);
                 amount = amount * (param01[level - 1] + 1);
             }
         }

@@ -29,7 +29,7 @@ namespace Alchemy
         {
             // The level is stored as a string in the shared parameter map, and DamageAdjust parses
             // it back from there.
-            character.CommonCBParams["Property.AttackWater01"] = property.level+"";
+            character.CommonCBParams["Property.AttackAir01"] = property.level+"";
             character.BeforeDamageFun_1 += DamageAdjust;
         }
 
@@ -39,11 +39,11 @@ namespace Alchemy
             if (isTarget) return;
             if(amountType == DamageType.Air)
             {
-                if (caster.CommonCBParams.ContainsKey("Property.AttackWater01"))
+                if (caster.CommonCBParams.ContainsKey("Property.AttackAir01"))
                 {
                     // The level is read from the caster's parameter map. int.Parse throws if the
                     // stored text is not an integer.
-                    int level = int.Parse( caster.CommonCBParams["Property.AttackWater01"]);
+                    int level = int.Parse( caster.CommonCBParams["Property.AttackAir01"]);
                     // At level 4 the amount is multiplied by 1.5.
                     amount *= (param01[level-1] + 1);
                 }

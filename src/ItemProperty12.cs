@@ -27,9 +27,9 @@ namespace Alchemy
         }
         public override void BattleStartCallback(CharacterComponent character, Item.Property property)
         {
-            // This writes the same parameter key as ItemProperty11, so the later write replaces
-            // the earlier level.
-            character.CommonCBParams["Property.AttackWater01"] = property.level + "";
+            // The level goes under this property's own key, so a wind or water property worn
+            // beside it keeps its own level.
+            character.CommonCBParams["Property.AttackThunder01"] = property.level + "";
             character.BeforeDamageFun_1 += DamageAdjust;
         }
 
@@ -39,9 +39,9 @@ namespace Alchemy
             if (isTarget) return;
             if (amountType == DamageType.Thunder)
             {
-                if (caster.CommonCBParams.ContainsKey("Property.AttackWater01"))
+                if (caster.CommonCBParams.ContainsKey("Property.AttackThunder01"))
                 {
-                    int level = int.Parse(caster.CommonCBParams["Property.AttackWater01"]);
+                    int level = int.Parse(caster.CommonCBParams["Property.AttackThunder01"]);
                     // At level 2 the amount is multiplied by 1.2.
                     amount *= (param01[level - 1] + 1);
                 }

@@ -56,9 +56,9 @@ namespace Alchemy
 
             foreach (var item in damageDict.Keys)
             {
-                // The base damage is passed straight to DamageSettle; the protect-adjusted value
-                // is used only to decide below whether a burn may be applied.
-                BattleSystem.Instance.DamageSettle(item, skillData, caster, damage, DamageType.Fire);
+                // Each character takes its share after protect links; a share above 0 may also
+                // bring a burn.
+                BattleSystem.Instance.DamageSettle(item, skillData, caster, damageDict[item], DamageType.Fire);
                 if (damageDict[item] > 0)
                 {
                     // "Burn" must be present and "Damage" must not be chosen; "Damage" always
@@ -136,9 +136,9 @@ namespace Alchemy
 
         public override string GetEffectGradeName(SkillData skillData)
         {
-            // A negative level marks an upgrade item rather than a skill level. "Burn" is checked
-            // before "Improve", so an item carrying both shows as the burn upgrade.
-            if (skillData.level < 0)
+            // A level of 0 or below marks an upgrade item rather than a skill level. "Burn" is
+            // checked before "Improve", so an item carrying both shows as the burn upgrade.
+            if (skillData.level <= 0)
             {
                 if (skillData.paramDict.ContainsKey("Burn"))
                 {

@@ -48,7 +48,7 @@ namespace Alchemy
                 // above 0, so a target whose share was redirected takes no hit and no freeze.
                 if (damageDict[item] > 0)
                 {
-                    BattleSystem.Instance.DamageSettle(item, skillData, caster, damage, DamageType.Water);
+                    BattleSystem.Instance.DamageSettle(item, skillData, caster, damageDict[item], DamageType.Water);
 
                     if (skillData.paramDict.ContainsKey("Freeze"))
                     {
@@ -91,8 +91,9 @@ namespace Alchemy
 
         public override string GetEffectGradeName(SkillData skillData)
         {
-            // A negative level marks an upgrade item; an item without "Freeze" gets an empty name.
-            if (skillData.level < 0)
+            // A level of 0 or below marks an upgrade item; an item without "Freeze" gets an empty
+            // name.
+            if (skillData.level <= 0)
             {
                 if (skillData.paramDict.ContainsKey("Freeze"))
                 {

@@ -97,8 +97,8 @@ namespace Alchemy{
         //风卷技能附加伤害方式
         public override void SkillCalculate(List<CharacterComponent> targets, SkillData skillData, CharacterComponent caster, Vector2Int targetPos)
         {
-            // The rate is applied once here. The same attack value is passed to DamageSettle for
-            // every target, and damageDict only decides whether a target is settled at all.
+            // The rate is applied once here. Each target is settled with its share after protect
+            // links, and a share of zero or less is not settled at all.
             float attack=caster.attribute.attack*damageRate[skillData.level-1];
             Dictionary<CharacterComponent,float> damageDict=GetDamageDict01(targets,attack);
             //风卷扩散
@@ -108,7 +108,7 @@ namespace Alchemy{
                 // Targets whose computed damage is zero or less are not settled, but they still
                 // join the diffuse step below.
                 if(damageDict[c]>0){
-                    BattleSystem.Instance.DamageSettle(c,skillData,caster,attack,DamageType.Air);
+                    BattleSystem.Instance.DamageSettle(c,skillData,caster,damageDict[c],DamageType.Air);
                 }
                 //风卷扩散
                 if(skillData.paramDict.ContainsKey("Diffuse")){
@@ -170,9 +170,9 @@ namespace Alchemy{
         }
         public override string GetEffectGradeName(SkillData skillData)
         {
-            // Negative levels mark an effect-grade entry, which shows the effect name. Any other
-            // level shows the name with "等级+1".
-            if(skillData.level<0){
+            // Levels of 0 or below mark an effect-grade entry, which shows the effect name. Any
+            // other level shows the name with "等级+1".
+            if(skillData.level<=0){
                  if(skillData.paramDict.ContainsKey("Diffuse")){
                     return "风卷残云+扩散"; 
                 }

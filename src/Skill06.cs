@@ -69,9 +69,9 @@ namespace Alchemy{
         }
         public override string GetEffectGradeName(SkillData skillData)
         {
-            // Negative levels mark an effect-grade entry. Only that case shows the thunder enchant
-            // name.
-            if(skillData.level<0){
+            // Levels of 0 or below mark an effect-grade entry. Only that case shows the thunder
+            // enchant name.
+            if(skillData.level<=0){
 
                 if(skillData.paramDict.ContainsKey("hasThunderDamage")){
                     return "闪身雷+雷附魔";

@@ -79,6 +79,10 @@ namespace Alchemy{
         
         public override string GetDescription(SkillData skillData)
         {
+            // An extra-uses entry (level 0 or below) has no heal level to describe.
+            if(skillData.level<=0){
+                return GetEffectGradeDescription(skillData);
+            }
             //apg中的物品可能需要设置剩余数量
             if(!skillData.paramDict.ContainsKey("leftTime")){
                 // Fills leftTime from maxTime on first display, so maxTime must exist when

@@ -76,6 +76,11 @@ namespace Alchemy
         }
         public override string GetDescription(SkillData skillData)
         {
+            // An extra-uses entry (level 0 or below) has no damage level to describe.
+            if (skillData.level <= 0)
+            {
+                return GetEffectGradeDescription(skillData);
+            }
             if (!skillData.paramDict.ContainsKey("leftTime"))
             {
                 // Seeds the remaining uses from "maxTime" the first time the key is missing, so

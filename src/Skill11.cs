@@ -79,6 +79,11 @@ namespace Alchemy
         }
         public override string GetDescription(SkillData skillData)
         {
+            // An extra-uses entry (level 0 or below) has no reduction level to describe.
+            if (skillData.level <= 0)
+            {
+                return GetEffectGradeDescription(skillData);
+            }
             if (!skillData.paramDict.ContainsKey("leftTime"))
             {
                 skillData.paramDict["leftTime"] = skillData.paramDict["maxTime"];

@@ -142,9 +142,10 @@ namespace Alchemy.Tests
             var sword = ItemSystem.Instance.InitNewItem(2001, 20);
             sword.properties.Clear();
             sword.AddProperty(new Item.Property { type = ItemPropertyEnum.AttackThunder01, level = 2 });     // 静磁二
+            sword.AddProperty(new Item.Property { type = ItemPropertyEnum.AttackAir01, level = 4 });         // 飞竹四, set up after it
             ExplorationSystem.Instance.PutOnEquip(sword, 0, 0);
             MeetWolf();
-            Assert.Contains("90/100", Texts(View + "/rootHeadBoard"));
+            Assert.Contains("72/100", Texts(View + "/rootHeadBoard"));
             Wolf.attribute.health = Wolf.attribute.maxHealth = 1000;
             var lin = Member("林青");
             float raised = lin.attribute.attack * 0.8f * 1.2f;
@@ -153,6 +154,44 @@ namespace Alchemy.Tests
             float health = Wolf.attribute.health;
             Battle.DamageSettle(Wolf, lin.skillList[0], lin, 100, DamageType.Primary);     // a normal attack's type
             Assert.InRange(health - Wolf.attribute.health, 92.5f, 107.5f);
+        }
+
+        [Fact]
+        public void HealPropertiesRaiseTheHealTheHolderGivesAndTheHealItReceives()
+        {
+            NewGame();
+            foreach (var (member, type) in new[] { (1, ItemPropertyEnum.Heal02), (2, ItemPropertyEnum.Heal01) })
+            {
+                var sword = ItemSystem.Instance.InitNewItem(2001, 20);
+                sword.properties.Clear();
+                sword.AddProperty(new Item.Property { type = type, level = 4 });
+                ExplorationSystem.Instance.PutOnEquip(sword, member, 0);
+            }
+            MeetWolf();
+            ReleaseSkill(0, Wolf);
+            Engine.Run(1);
+            var shi = Member("石坚");
+            shi.attribute.health = 1;
+            shi.attribute.maxHealth = 1000;
+            float raised = Member("苏瑶").attribute.heal * 2 * 2;
+            ReleaseSkill(1, shi);       // 苏瑶's 水愈: 春风四 on the healer, 生脉四 on the healed
+            Assert.InRange(shi.attribute.health - 1, raised * 0.925f, raised * 1.075f);
+        }
+
+        [Fact]
+        public void ProtectedTargetHandsAFireHitToItsGuard()
+        {
+            NewGame();
+            // 苏瑶 one row below 石坚, whose 连环 guards her.
+            ExplorationSystem.Instance.SetAdventurersFormation(new List<Vector2Int> { new Vector2Int(3, 3), new Vector2Int(4, 2), new Vector2Int(4, 3) });
+            MeetWolf();
+            var su = Member("苏瑶");
+            var shi = Member("石坚");
+            float suHealth = su.attribute.health, shiHealth = shi.attribute.health;
+            var redLotus = new SkillData { skillKey = SkillEnum.Skill03_RedLotus, level = 1 };
+            redLotus.GetSkill().SkillCalculate(new List<CharacterComponent> { su }, redLotus, Wolf, su.GetSelfLogicPos());
+            Assert.Equal(suHealth, su.attribute.health);
+            Assert.True(shi.attribute.health < shiHealth);
         }
 
         [Fact]
