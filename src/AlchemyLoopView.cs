@@ -671,8 +671,8 @@ namespace Alchemy
 
         private void HideEffectGrade()
         {
-            // The panel is deactivated only when the slide-out finishes. ShowEffectGrade
-            // reactivates it, so a show that follows quickly still leaves it visible.
+            // The panel is deactivated only when the slide-out finishes. ShowEffectGrade kills a
+            // slide-out still running, so a show that follows quickly leaves it visible.
             bgEffectGrade.transform.DOLocalMove(new Vector3(0, -700f), 0.2f).SetEase(Ease.Flash).OnComplete(() =>
             {
                 bgEffectGrade.gameObject.SetActive(false);
@@ -681,6 +681,7 @@ namespace Alchemy
 
         private void ShowEffectGrade()
         {
+            bgEffectGrade.transform.DOKill();
             bgEffectGrade.gameObject.SetActive(true);
             bgEffectGrade.transform.DOLocalMove(new Vector3(0, -330f), 0.2f).SetEase(Ease.Flash);
         }

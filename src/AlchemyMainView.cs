@@ -297,7 +297,8 @@ namespace Alchemy {
                 resultItem.itemID = resultIDEffectGrade.dataParam;
             }
             //固定底料道具本身属性
-            if (isImprove) {
+            // Until the rework item is placed, an improve result is built as a plain mix.
+            if (isImprove && baseItem != null) {
                 resultItem.Reset ();
                 resultItem.properties = new List<Item.Property> (baseItem.properties);
             } else {
@@ -309,7 +310,7 @@ namespace Alchemy {
             ResetFixFun ();
 
             //炼制后1品质修正
-            if (isImprove) {
+            if (isImprove && baseItem != null) {
                 if (inputList.Count > 0) {
                     // Improve mode weights the old quality by how many inputs built the base. For
                     // example, base quality 10 with inputCount 3 gives 30. Inputs of quality 5 and

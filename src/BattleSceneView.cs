@@ -196,6 +196,7 @@ namespace Alchemy
             btnSwitch.pointUpCB += SwitchPointUp;
             btnSwitch.pointExitCB += SwitchPointExit;
             btnLock.pointEnterCB += (a) => { mouseOverLock = true; };
+            btnLock.pointExitCB += (a) => { mouseOverLock = false; };
 
             emptyClickBoard.pointDownCB += OnEmptyBoardClick;
             // While the empty board is dragged, the camera moves, so every head board follows its
@@ -644,7 +645,7 @@ namespace Alchemy
         public void ResetFloatingWordPos(CharacterComponent characterComponent)
         {
             if (characterUIPos.ContainsKey(characterComponent)) {
-                floatingWordPos[characterComponent] = characterUIPos[characterComponent] + new Vector3(5, 100, 0);
+                floatingWordPos[characterComponent] = characterUIPos[characterComponent] + new Vector3(10, 100, 0);
             }
         }
 
@@ -658,7 +659,9 @@ namespace Alchemy
             UpdateFloatingWordPos(characterComponent);
 
             floatingWordResetCountDown[characterComponent] = 2;
-            floatingWordResetingList.Add(characterComponent);
+            if (!floatingWordResetingList.Contains(characterComponent)) {
+                floatingWordResetingList.Add(characterComponent);
+            }
         }
 
         public void CheckResetFloatingWordPos()
@@ -803,6 +806,8 @@ namespace Alchemy
                 } else {
                     switchClickOnce = true;
                     switchAfterClickOnceTime = 0;
+                    // Every board, once each, however often the button is clicked.
+                    defaultHBList.Clear();
                     defaultHBList.AddRange(headBoardDict.Keys);
                     SwitchDetailHideAndDisplay();
                 }

@@ -204,7 +204,7 @@ namespace Alchemy
                         checkPointWeightSum[item] = 0;
                         // Starting at 0 means a distance below every key resolves to bucket 0,
                         // which only exists if some group has minDistance or maxDistance 0;
-                        // otherwise the lookup throws KeyNotFoundException.
+                        // otherwise that category adds no weight there.
                         int closeDist = 0;
 
                         foreach (var dist in monsterDistanceList)
@@ -217,10 +217,13 @@ namespace Alchemy
                         // A category's checkpoint weight is the sum of its group weights in the
                         // nearest lower bucket. For example, monster weights 3 and 5 give Monster
                         // 8.
-                        foreach (var weight in monsterRGDict[closeDist].GetWeightDict().Values)
+                        if (monsterRGDict.ContainsKey(closeDist))
                         {
-                            checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.Monster] += weight;
-                            checkPointWeightSum[item] += weight;
+                            foreach (var weight in monsterRGDict[closeDist].GetWeightDict().Values)
+                            {
+                                checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.Monster] += weight;
+                                checkPointWeightSum[item] += weight;
+                            }
                         }
 
                         closeDist = 0;
@@ -231,10 +234,13 @@ namespace Alchemy
                                 closeDist = dist;
                             }
                         }
-                        foreach (var weight in pickupRGDict[closeDist].GetWeightDict().Values)
+                        if (pickupRGDict.ContainsKey(closeDist))
                         {
-                            checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.PickUp] += weight;
-                            checkPointWeightSum[item] += weight;
+                            foreach (var weight in pickupRGDict[closeDist].GetWeightDict().Values)
+                            {
+                                checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.PickUp] += weight;
+                                checkPointWeightSum[item] += weight;
+                            }
                         }
 
                         closeDist = 0;
@@ -245,10 +251,13 @@ namespace Alchemy
                                 closeDist = dist;
                             }
                         }
-                        foreach (var weight in eventRGDict[closeDist].GetWeightDict().Values)
+                        if (eventRGDict.ContainsKey(closeDist))
                         {
-                            checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.Event] += weight;
-                            checkPointWeightSum[item] += weight;
+                            foreach (var weight in eventRGDict[closeDist].GetWeightDict().Values)
+                            {
+                                checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.Event] += weight;
+                                checkPointWeightSum[item] += weight;
+                            }
                         }
                         // Empty weight is checked against each group's own range, unlike the other
                         // categories, which use the nearest lower bucket.

@@ -46,7 +46,8 @@ namespace Alchemy
 
         private void MouseExit()
         {
-            // Leaving a tile reports Vector2Int.zero, which is also a valid tile position.
+            // Leaving a tile reports Vector2Int.zero, which no tile has (they start at (1,1)), so
+            // nothing is hovered.
             BattleSystem.Instance.SetMouseOverGrid(Vector2Int.zero);
         }
     

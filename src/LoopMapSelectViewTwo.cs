@@ -134,17 +134,17 @@ namespace Alchemy
                 }
             }
 
-            // Orders map IDs ascending; IDs are distinct dictionary keys, so the comparer never
-            // sees two equal ones.
+            // Orders map IDs ascending; an ID compared with itself gives 0.
             loopMapIDList.Sort((int x, int y) => { 
                 if (x > y)
                 {
                     return 1;
                 }
-                else
+                else if (x < y)
                 {
                     return -1;
                 }
+                return 0;
             });
         }
 
@@ -171,8 +171,8 @@ namespace Alchemy
         private void IntMapCell(RectTransform cell, int index)
         {
             ConfigLoopMap loopMap = loopMapDicts[tabMapIDList[selectTabIndex][index]];
-            // A listener is added every time a cell is set up, so reused cells collect several
-            // listeners that all select the same index.
+            // A reused cell drops the listener of its earlier setup before it gets this one.
+            cell.transform.Find("btnClickBoard").GetComponent<Button>().onClick.RemoveAllListeners();
             cell.transform.Find("btnClickBoard").GetComponent<Button>().onClick.AddListener(() => {
                 OnClickMap(index);
             });

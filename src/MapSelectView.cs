@@ -74,11 +74,13 @@ namespace Alchemy
         {
             gameObject.SetActive(true);
             scrollSelect.gameObject.SetActive(false);
-            // InitDefaultStartPoint may close the view when no region is unlocked, but
-            // UpdateSelectStartPoint still runs afterwards and reads whatever curRegion and
-            // curStartPoint were left from before.
+            // InitDefaultStartPoint closes the view when no region is unlocked; there is then no
+            // start point to show.
             InitDefaultStartPoint();
-            UpdateSelectStartPoint();
+            if (selectableRegions.Count > 0)
+            {
+                UpdateSelectStartPoint();
+            }
             GameEventSystem.Instance.CheckGameEvent(GameEventTriggerEnum.OpenMapSelect);
         }
 

@@ -133,7 +133,7 @@ namespace Alchemy
             T _resKey = default;
             returnDefaultKey = true;
             // With no-repeat on, rolls repeat until CheckRepeat accepts the key; this loop only
-            // ends because CheckRepeat clears the record once every key is used up.
+            // ends because CheckRepeat clears the record once every key a roll can give is used up.
             do
             {
                 int _add = 0;
@@ -246,22 +246,19 @@ namespace Alchemy
         private bool CheckRepeat(T resKey)
         {
             if (!noRepeatOn) return false;
-            // Once every key has hit the cap, the record is cleared and a new run begins.
-            if (resRecordDic.Count >= keyWeightDict.Count)
+            // Once every key that a roll can give (weight above 0) has hit the cap, the record is
+            // cleared and a new run begins.
+            bool _allExist = true;
+            foreach (T key in keyWeightDict.Keys)
             {
-                bool _allExist = true;
-
-                foreach (T key in resRecordDic.Keys)
+                if (keyWeightDict[key] > 0 && (!resRecordDic.ContainsKey(key) || resRecordDic[key] < repeatMaxCount))
                 {
-                    if (resRecordDic[key] < repeatMaxCount)
-                    {
-                        _allExist = false;
-                    }
+                    _allExist = false;
                 }
-                if (_allExist)
-                {
-                    resRecordDic.Clear();
-                }
+            }
+            if (_allExist)
+            {
+                resRecordDic.Clear();
             }
 
             // A rejected key is not counted, so the next roll in the loop is judged fresh.

@@ -134,9 +134,8 @@ namespace Alchemy
                 skillRectList[i].Find("bg01").GetComponent<Image>().color=skill.GetIconColor();
                 Button btnClick = skillRectList[i].Find("btnClick").GetComponent<Button>();
                 int teamMemberIndex=i;
-                // Listeners are added every time UpdateInfo runs without removing old ones. A
-                // reused cell therefore calls OnClickSkill once per earlier refresh, all with the
-                // same index.
+                // A reused cell drops the listener of an earlier refresh before it gets this one.
+                btnClick.onClick.RemoveAllListeners();
                 btnClick.onClick.AddListener(()=>{OnClickSkill(teamMemberIndex);});
             }
             //多余的隐藏

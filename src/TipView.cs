@@ -122,7 +122,7 @@ public class TipView : MonoBehaviour
             tipBNextPos[markPos] = markPos;
             if (markPosMiddle)
             {
-                tipBNextPos[markPos] = new Vector3(markPos.x, ((words.Count - 1) * 0.5f) * tipBHeight + markPos.y);
+                tipBNextPos[markPos] = new Vector3(markPos.x, markPos.y - ((words.Count - 1) * 0.5f) * tipBHeight);
             }
             tipBCells[markPos] = new List<RectTransform>();
         }

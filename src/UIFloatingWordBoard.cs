@@ -130,12 +130,17 @@ public class UIFloatingWordBoard : MonoBehaviour
     public void WriteOffAllFloatingWord()
     {
         // Stopping every coroutine first keeps a running PlayAnimation from pushing the same word
-        // into the pool a second time; tweens already started are not stopped here.
+        // into the pool a second time; the digits' tweens are killed too, so they do not move a
+        // digit that is played again.
         StopAllCoroutines();
         // Goes backwards so RemoveAt does not shift entries that have not been visited yet.
         for (int i = playingWordList.Count - 1; i >= 0; i--)
         {
             var floatingWord = playingWordList[i];
+            for (int j = 0; j < floatingWord.childCount; j++)
+            {
+                floatingWord.GetChild(j).DOKill();
+            }
             floatingWord.gameObject.SetActive(false);
             playingWordList.RemoveAt(i);
             floatingWordPool.Push(floatingWord);

@@ -61,11 +61,17 @@ namespace Alchemy
             {
                 newHp=0;
             }
-            // Coroutines cannot start on an inactive object. Skipping here also leaves curHp and
-            // sheildValue unchanged.
-            if(gameObject.activeSelf)
+            // Coroutines cannot start on an inactive object, so a hidden board takes the new values
+            // at once, without the animation.
+            if(gameObject.activeInHierarchy)
             {
                 StartCoroutine(ChangeBloodLine(newHp, newSheildValue));
+            }
+            else
+            {
+                curHp=newHp;
+                sheildValue=newSheildValue;
+                UpdateBloodLine();
             }
         }
 
@@ -148,13 +154,12 @@ namespace Alchemy
             sheildValue=newSheildValue;      //改新值
             if(newCurAllHp>maxHp)//血条换新值后目标超过血条总量
             {
-                if(newHp>curHp)//新值>当前值，血条加一部分超过血条总量的血量
+                if(newHp>curHp && curHp+newSheildValue<maxHp)//新值>当前值，血条加一部分超过血条总量的血量
                 {
                     // The duration is split in proportion to how far the gain goes past the
                     // maximum. For example, with max 100, cur 50, new 90 and shield 30, the total
-                    // is 120, bigChange = 20/40·1 = 0.5s, and smallChange = 0.5s. This is
-                    // undefined when the shield alone already exceeds the maximum, since bigChange
-                    // can then be larger than the duration.
+                    // is 120, bigChange = 20/40·1 = 0.5s, and smallChange = 0.5s. A gain that
+                    // starts at or past the maximum goes to the branch below.
                     float bigChange=(newCurAllHp-maxHp)/(newHp-curHp)*bloodLineChangeDuration;
                     float smallChange=bloodLineChangeDuration-bigChange;
                     // The first phase animates up to where the bar is exactly full. The overflow
@@ -165,6 +170,7 @@ namespace Alchemy
                 }
                 else  //新值<当前值，则体现为totalHP先下降再上去  
                 {
+                    // Also a gain that starts at or past the maximum: all of it is overflow.
                     BloodLineAddHpOut(newHp,newSheildValue,bloodLineChangeDuration);
                 }
                 

@@ -129,6 +129,17 @@ namespace Alchemy.Tests
         }
 
         [Fact]
+        public void LoopSelectedRightAfterClearingKeepsItsGradesShown()
+        {
+            Open("tempMap(Clone)", false, Made(1001, 20), Made(1001, 20));
+            Choose(); Choose(); Next();
+            ClickLoop("");
+            Click(A + "alchemyLoopView/imgDragboard");
+            ClickLoop("#3");
+            Assert.True(Shown(Grade + "/textEffect02"));
+        }
+
+        [Fact]
         public void ResultChangeOfHighestPriorityWinsAndGradeTooltipShows()
         {
             Open("tempMap(Clone)", false, Made(1001, 20), Made(1001, 20), Made(1001, 45), Made(1009, 45), Made(1001, 45));
@@ -250,6 +261,12 @@ namespace Alchemy.Tests
             Click(A + "alchemyLoopView/btnExit");
             Assert.Equal(4, Bag.Count);
             Assert.All(bag, item => Assert.Contains(item, Bag));
+
+            // A material placed before the rework item gives a plain result: (20 + 2) / 1.
+            Click(A + "loopMapSelectView/btnImprove");
+            Click(A + "alchemyLoopView/baseMaterialView/rootMaterial/tempMaterial(Clone)/btn");
+            Choose(2);
+            Assert.Equal("22", Text(A + "alchemyLoopView/alchemyLoopResultView/textQuality"));
         }
 
         [Fact]

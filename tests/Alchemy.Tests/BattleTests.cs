@@ -195,6 +195,19 @@ namespace Alchemy.Tests
         }
 
         [Fact]
+        public void SwitchClickedTwiceThenADeathLetsTheBattleEnd()
+        {
+            NewGame();
+            MeetWolf();
+            Wolf.attribute.health = 1;
+            Click(View + "/btnSwitch");
+            Engine.Run(0.6f);
+            Click(View + "/btnSwitch");     // a first click again: every board is listed again
+            ReleaseSkill(0, Wolf);
+            RunUntilBattleEnds();
+        }
+
+        [Fact]
         public void FreezeSkipsEveryRoundItLasts()
         {
             NewGame();
