@@ -183,13 +183,13 @@ namespace Alchemy
         /// <summary>
         /// 初始化场景角色,开始回合
         /// </summary>
-        public void InitBattle(List<Monster> monster, List<Vector2Int> monsterPos, List<Adventurer> advanturer, List<Vector2Int> advanturerPos)
+        public void InitBattle(List<Monster> monster, List<Vector2Int> monsterPos, List<Adventurer> adventurer, List<Vector2Int> adventurerPos)
         {
             // The BattleData is rebuilt over the same lists and dictionary, so it always sees the
             // live battle state.
             battleData = new BattleData(characterList, mapCharaterDict, groupA, groupB);
             AddMonsterGroup(monster, monsterPos);
-            AddTeamMember(advanturer, advanturerPos);
+            AddTeamMember(adventurer, adventurerPos);
             InitCharacterState();
             ResetCharacterSpeed();
             ResetSpeedQueue();
@@ -217,7 +217,7 @@ namespace Alchemy
         /// 移出角色
         /// </summary>
         /// <param name="characterComponent"></param>
-        private void RemoveCharator(CharacterComponent characterComponent)
+        private void RemoveCharacter(CharacterComponent characterComponent)
         {
             // A body kept on the field by SetCharacterDead has already left the lists and the view.
             bool onList = characterList.Remove(characterComponent);
@@ -268,7 +268,7 @@ namespace Alchemy
             battleSceneView.RemoveCharacter(character);
             groupB.Remove(character);
             groupA.Remove(character);
-            // As in RemoveCharator: the acting character has left the queue, so the next round
+            // As in RemoveCharacter: the acting character has left the queue, so the next round
             // takes the head as it stands.
             if (characterInAction == character)
             {
@@ -308,14 +308,14 @@ namespace Alchemy
             {
                 if (body != null && !characterList.Contains(body))
                 {
-                    RemoveCharator(body);
+                    RemoveCharacter(body);
                 }
             }
-            // Walks backwards because RemoveCharator removes each character from characterList
+            // Walks backwards because RemoveCharacter removes each character from characterList
             // during the loop.
             for (int i = characterList.Count - 1; i >= 0; i--)
             {
-                RemoveCharator(characterList[i]);
+                RemoveCharacter(characterList[i]);
             }
             minSpeed = 9999;
             characterInAction = null;
@@ -371,18 +371,18 @@ namespace Alchemy
                 {
                     continue;
                 }
-                Vector2Int advanturerSelfLogicPos = memberPos[i];
+                Vector2Int adventurerSelfLogicPos = memberPos[i];
                 // Monsters carry their own prefab; adventurer models are looked up by character
                 // ID.
                 GameObject charaterModel = ExplorationSystem.Instance.characterConfigDict[adventurer.characterID].modelPrefab;
-                Transform characterObj = gridDict[advanturerSelfLogicPos].Find("rootCharacter");
+                Transform characterObj = gridDict[adventurerSelfLogicPos].Find("rootCharacter");
                 Entity entity = Instantiate(charaterModel, characterObj).GetComponent<Entity>();
                 CharacterComponent character = (CharacterComponent)entity.GetIComponent("CharacterComponent");
                 // 分配玩家角色信息战斗角色相关数据初始化
-                character.FromTeamMemberBattleStart(adventurer, entity, advanturerSelfLogicPos, 0, battleData);
+                character.FromTeamMemberBattleStart(adventurer, entity, adventurerSelfLogicPos, 0, battleData);
                 // 注册角色战斗数据
                 characterList.Add(character);
-                mapCharaterDict[advanturerSelfLogicPos] = character;                       // 注册角色状态
+                mapCharaterDict[adventurerSelfLogicPos] = character;                       // 注册角色状态
                 groupA.Add(character);
             }
         }
@@ -700,7 +700,7 @@ namespace Alchemy
             // and groups while their entity and grid entry stay.
             if (character.moveOut)
             {
-                RemoveCharator(character);
+                RemoveCharacter(character);
             }
             else
             {
@@ -779,15 +779,15 @@ namespace Alchemy
             // minSpeed stays 99999.
             minSpeed = 99999;
             int maxSpeed = 0;
-            foreach (var charecter in characterList)
+            foreach (var character in characterList)
             {
-                if (charecter.attribute.speed > maxSpeed)
+                if (character.attribute.speed > maxSpeed)
                 {
-                    maxSpeed = (int)charecter.attribute.speed;
+                    maxSpeed = (int)character.attribute.speed;
                 }
-                if (charecter.attribute.speed < minSpeed)
+                if (character.attribute.speed < minSpeed)
                 {
-                    minSpeed = (int)charecter.attribute.speed;
+                    minSpeed = (int)character.attribute.speed;
                 }
             }
             // Effective speed is capped at twice the slowest speed and the road is three times the
@@ -795,11 +795,11 @@ namespace Alchemy
             // fast character stands at 10 and the slow one at 20.
             int maxAdjustSpeed = minSpeed * 2;
             maxRoadLength = minSpeed * 3;
-            foreach (var charecter in characterList)
+            foreach (var character in characterList)
             {
                 // Any earlier per-character value, including one set by AdjustCharacterSpeed, is
                 // overwritten here by the capped base speed.
-                characterSpeedDict[charecter] = (int)Mathf.Min(maxAdjustSpeed, charecter.attribute.speed);
+                characterSpeedDict[character] = (int)Mathf.Min(maxAdjustSpeed, character.attribute.speed);
             }
         }
         /// <summary>
@@ -936,7 +936,7 @@ namespace Alchemy
                 target.BeforeDamageFun_2(skillData, target, caster, ref amount, ref damageType, true);
             }
             // 属性结算：
-            ResisteceCalculate(target, ref amount, damageType);
+            ResistanceCalculate(target, ref amount, damageType);
             SettleAmountRandomAdjust(ref amount);
             // 真实伤害结算：
             target.TakeDamage(amount, damageType);
@@ -967,7 +967,7 @@ namespace Alchemy
         public void DamageSettle(CharacterComponent target, float damage, DamageType damageType)
         {
             float amount = damage;
-            ResisteceCalculate(target, ref amount, damageType);
+            ResistanceCalculate(target, ref amount, damageType);
             SettleAmountRandomAdjust(ref amount);
             target.TakeDamage(amount, damageType);
             battleSceneView.AddPriorityHBList(target);
@@ -1032,7 +1032,7 @@ namespace Alchemy
         /// <param name="target"></param>
         /// <param name="amount"></param>
         /// <param name="damageType"></param>
-        public void ResisteceCalculate(CharacterComponent target, ref float amount, DamageType damageType)
+        public void ResistanceCalculate(CharacterComponent target, ref float amount, DamageType damageType)
         {
             CharacterComponent.Attribute attribute = target.attribute;
             if (damageType == DamageType.Primary)
@@ -1094,7 +1094,7 @@ namespace Alchemy
         public void InitGrid()
         {
             float gridGap = 3.5f;
-            float offestLocal = 2;
+            float offsetLocal = 2;
             // Centres the 5 by 6 grid on the origin, 3.5 units apart. Example: column 0 sits at x
             // = -8.75.
             Vector3 leftTopStart = new Vector3(-5 * gridGap * 0.5f, 0, -6 * gridGap * 0.5f);
@@ -1107,11 +1107,11 @@ namespace Alchemy
                     // which leaves a gap between the two halves of the field.
                     if (k < 3)
                     {
-                        adjustPos.z = adjustPos.z - offestLocal;
+                        adjustPos.z = adjustPos.z - offsetLocal;
                     }
                     else
                     {
-                        adjustPos.z = adjustPos.z + offestLocal;
+                        adjustPos.z = adjustPos.z + offsetLocal;
                     }
                     // Logic positions start at 1, so Vector2Int.zero never names a grid and marks
                     // no hover.
@@ -1724,7 +1724,7 @@ namespace Alchemy
             /// Recurses through guard blocks. A block reached again while it is still handing damage
             /// on (two characters guarding each other) keeps its share and passes nothing further.
             /// </summary>
-            public void AddDamege(Dictionary<CharacterComponent, float> damageDict, float damage)
+            public void AddDamage(Dictionary<CharacterComponent, float> damageDict, float damage)
             {
                 //................ 递归循环 ....................
                 if (!damageDict.ContainsKey(character))
@@ -1742,7 +1742,7 @@ namespace Alchemy
                 passing = true;
                 for (int i = 0; i < guards.Count; i++)
                 {
-                    guards[i].AddDamege(damageDict, damage * damageTransRate[i]);
+                    guards[i].AddDamage(damageDict, damage * damageTransRate[i]);
                 }
                 passing = false;
             }
@@ -1765,11 +1765,11 @@ namespace Alchemy
                 UpdateData();
             }
 
-            public void AddGuard(ProtectBlock guard, float transRate, float damgeReduceRate)
+            public void AddGuard(ProtectBlock guard, float transRate, float damageReduceRate)
             {
                 guards.Add(guard);
                 damageOriTransRate.Add(transRate);
-                damageReduceRate.Add(damgeReduceRate);
+                this.damageReduceRate.Add(damageReduceRate);
                 UpdateData();
             }
 

@@ -361,7 +361,7 @@ namespace Alchemy
                 // would take the full hit directly.
                 if (BattleSystem.Instance.protectLinks.ContainsKey(targets[i]))
                 {
-                    BattleSystem.Instance.protectLinks[targets[i]].AddDamege(result, damage);
+                    BattleSystem.Instance.protectLinks[targets[i]].AddDamage(result, damage);
                     continue;
                 }
                 result[targets[i]] = damage;
