@@ -158,7 +158,7 @@ namespace Alchemy
             }
             if (funKey == ActionStateFunEnum.DamageCaculate)
             {
-                InvokeDamageCaculate(entityGB, methodParams, actionDiyData, index);
+                InvokeDamageCalculate(entityGB, methodParams, actionDiyData, index);
             }
             if (funKey == ActionStateFunEnum.MoveBack)
             {
@@ -232,7 +232,7 @@ namespace Alchemy
         /// <param name="methodParams"></param>
         /// <param name="actionDiyData"></param>
         /// <param name="index"></param>
-        private void InvokeDamageCaculate(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
+        private void InvokeDamageCalculate(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
         {
             CharacterComponent characterCom = (CharacterComponent)entityGB.GetIComponent("CharacterComponent");
             characterCom.SkillCalculate();

@@ -57,7 +57,7 @@ namespace Alchemy
         public CharacterComponent Protectee;
         public Vector3 DeltProtectPos;
 
-        [NonSerialized] private List<CharacterComponent> curTagets;
+        [NonSerialized] private List<CharacterComponent> curTargets;
         private List<SkillRecordElement> skillRecord;
         
         public List<SkillRecordElement> SkillRecord => skillRecord;
@@ -512,7 +512,7 @@ namespace Alchemy
         {
             curTargetPos = targetPos;
             curSkillData = skillData;
-            curTagets = targets;
+            curTargets = targets;
             skillRecord.Add(new SkillRecordElement(skillData, targetPos, targets, SkillRecord.Count));
 
         }
@@ -522,7 +522,7 @@ namespace Alchemy
         /// </summary>
         public void SkillCalculate()
         {
-            curSkillData.GetSkill().SkillCalculate(curTagets, curSkillData, this,curTargetPos);
+            curSkillData.GetSkill().SkillCalculate(curTargets, curSkillData, this,curTargetPos);
         }
 
         /// <summary>

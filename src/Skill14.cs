@@ -14,7 +14,7 @@ namespace Alchemy
         /// attack × 1.2 × 1.2, which is 1.44 times attack.
         /// </summary>
         private float[] damagePerformRate = new float[] { 0.9f, 0.9f, 1.2f };
-        private int weekLeftRound = 1;
+        private int weakLeftRound = 1;
         private float resistanceReduce = 60;
 
         public Skill14() {
@@ -83,7 +83,7 @@ namespace Alchemy
         {
             Buff07 buff07 = (Buff07)BuffBase.CreateBuff(BuffEnum.Buff07_SweepMillionsWeak);
             Dictionary<string, string> param = new Dictionary<string, string>();
-            int round = weekLeftRound;
+            int round = weakLeftRound;
             param["leftRound"] = round.ToString();
             param["resistanceReduce"] = resistanceReduce.ToString();
             buff07.SetParam(param);

@@ -280,7 +280,7 @@ namespace Alchemy
             {
                 // Stays (0,0) only if the weighted pick returns it; this method never checks for
                 // an empty group.
-                Vector2Int ouput = Vector2Int.zero;
+                Vector2Int output = Vector2Int.zero;
                 Dictionary<Vector2Int, int> weightDict = new Dictionary<Vector2Int, int>();
                 int totalWeight = 0;
 
@@ -303,7 +303,7 @@ namespace Alchemy
                             totalWeight += 100;
                         }
                     }
-                    ouput = RandomSys.GetRandomResult(weightDict, totalWeight);
+                    output = RandomSys.GetRandomResult(weightDict, totalWeight);
                 }
                 else
                 {
@@ -324,9 +324,9 @@ namespace Alchemy
                         }
                     }
 
-                    ouput = RandomSys.GetRandomResult(weightDict, totalWeight);
+                    output = RandomSys.GetRandomResult(weightDict, totalWeight);
                 }
-                return ouput;
+                return output;
             }
 
         }

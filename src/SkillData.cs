@@ -202,7 +202,7 @@ namespace Alchemy
         /// <summary>
         /// Matches on skillKey only; level and parameters are ignored.
         /// </summary>
-        public static bool ListConstainSameTypeSkill(List<SkillData> skillDataList, SkillData skillData)
+        public static bool ListContainSameTypeSkill(List<SkillData> skillDataList, SkillData skillData)
         {
             foreach (var item in skillDataList)
             {
