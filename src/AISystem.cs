@@ -69,10 +69,10 @@ namespace Alchemy
 
         void LoadConfig()
         {
-            Object[] aiStateTbSOs = Resources.LoadAll<ConfigAIStateTable>("Config/AITable");
-            foreach (ConfigAIStateTable aiStateTbSO in aiStateTbSOs)
+            Object[] aiStateTables = Resources.LoadAll<ConfigAIStateTable>("Config/AITable");
+            foreach (ConfigAIStateTable aiStateTable in aiStateTables)
             {
-                InitConfig(aiStateTbSO);
+                InitConfig(aiStateTable);
             }
         }
 

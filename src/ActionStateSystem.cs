@@ -36,9 +36,9 @@ namespace Alchemy
             // Configs are indexed by their own key field; if two assets share a key, the one
             // loaded last wins.
             UnityEngine.Object[] actionStateObj = Resources.LoadAll<ConfigActionState>("Config/ActionState");
-            foreach (ConfigActionState asOBj in actionStateObj)
+            foreach (ConfigActionState confActionState in actionStateObj)
             {
-                actionStateConfig[asOBj.key] = asOBj;
+                actionStateConfig[confActionState.key] = confActionState;
             }
         }
 

@@ -116,16 +116,16 @@ namespace Alchemy
         /// </summary>
         /// <param name="iconText">图标文字</param>
         /// <param name="bg01Color">图标背景01颜色</param>
-        /// <param name="textColorref">文字颜色</param>
+        /// <param name="textColor">文字颜色</param>
         /// <param name="number">buff剩余回合数</param>
-        public virtual void GetDisplayData(out string iconText, out Color bg01Color, out Color textColorref,
+        public virtual void GetDisplayData(out string iconText, out Color bg01Color, out Color textColor,
             out int number)
         {
             // Fallback icon for a buff that does not override GetDisplayData; a number of 0 means
             // no remaining round count.
             iconText = "?";
             bg01Color = Color.white;
-            textColorref = Color.white;
+            textColor = Color.white;
             number = 0;
         }
         public virtual string GetActualNumberDescription()

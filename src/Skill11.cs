@@ -179,15 +179,15 @@ namespace Alchemy
             {
                 if (enemyCharacter.attribute.primaryResistance > 30)
                 {
-                    bool shouldReturn = false;
+                    bool hasArmourDissolve = false;
                     foreach (BuffBase buff in enemyCharacter.buffList) 
                     {
                         if(buff.key == BuffEnum.Buff06_ArmourDissolve)
                         {
-                            shouldReturn = true;
+                            hasArmourDissolve = true;
                         }
                     }
-                    if (!shouldReturn)
+                    if (!hasArmourDissolve)
                     {
                         return enemyCharacter;
                     }
