@@ -606,7 +606,7 @@ namespace Alchemy
 
         private void MouseExit()
         {
-            BattleSystem.Instance.SetMouseOverGrid((CharacterComponent)null);
+            BattleSystem.Instance.SetMouseOverGrid(null);
         }
         
         [Serializable]
