@@ -35,8 +35,7 @@ namespace Alchemy
         {
             if (limitItems.Count > 0)
             {
-                bool _in = limitItems.Contains(itemID);
-                return _in;//不在限定里就不能生成
+                return limitItems.Contains(itemID);//不在限定里就不能生成
             }
 
             if (forbiddenItems.Count > 0 && forbiddenItems.Contains(itemID))
@@ -78,8 +77,7 @@ namespace Alchemy
 
         public void AddRange(int min, int max)
         {
-            Range _range = new Range(min, max);
-            qualityRanges.Add(_range);
+            qualityRanges.Add(new Range(min, max));
         }
 
         /// <summary>

@@ -38,8 +38,7 @@ namespace Alchemy
         {
             Buff05 buff05 = (Buff05)BuffBase.CreateBuff(BuffEnum.Buff05_FireFly);
             Dictionary<string, string> param = new Dictionary<string, string>();
-            int round = leftRound;
-            param["leftRound"] = round.ToString();
+            param["leftRound"] = leftRound.ToString();
             // The damage is fixed from the caster's attack when the skill is cast. Later attack
             // changes do not alter a buff that is already applied.
             float damage = damageParam01[skillData.level - 1] * caster.attribute.attack;

@@ -39,8 +39,7 @@ namespace Alchemy
         {
             Buff06 buff06 = (Buff06)BuffBase.CreateBuff(BuffEnum.Buff06_ArmourDissolve);
             Dictionary<string, string> param = new Dictionary<string, string>();
-            int round = leftRound;
-            param["leftRound"] = round.ToString();
+            param["leftRound"] = leftRound.ToString();
             // The values are passed as strings. Buff06 reads them back under these exact key
             // names, so the keys must stay the same.
             param["maxPrimaryResistanceReduce"] = maxPrimaryResistanceReduce[skillData.level - 1].ToString();

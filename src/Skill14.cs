@@ -83,8 +83,7 @@ namespace Alchemy
         {
             Buff07 buff07 = (Buff07)BuffBase.CreateBuff(BuffEnum.Buff07_SweepMillionsWeak);
             Dictionary<string, string> param = new Dictionary<string, string>();
-            int round = weakLeftRound;
-            param["leftRound"] = round.ToString();
+            param["leftRound"] = weakLeftRound.ToString();
             param["resistanceReduce"] = resistanceReduce.ToString();
             buff07.SetParam(param);
             caster.AddBuff(buff07);
