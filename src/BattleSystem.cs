@@ -713,7 +713,7 @@ namespace Alchemy
         /// <returns></returns>
         public bool CheckBattleEnd()
         {
-            // A side with no members left loses. Group 1 is checked first, so if both are empty
+            // A side with no members left loses. Group 0 is checked first, so if both are empty
             // group 1 wins.
             if (groupA.Count == 0)
             {

@@ -12,8 +12,8 @@ namespace Alchemy{
         //攻击范围
         List<Vector2Int> deltTargetPos01;
         /// <summary>
-        /// Row offsets for group 0: the target cell, its two side cells, and the three cells one
-        /// row up (y+1).
+        /// Row offsets for the other groups: the target cell, its two side cells, and the three cells
+        /// one row down (y-1).
         /// </summary>
         List<Vector2Int> deltTargetPos02;
 
