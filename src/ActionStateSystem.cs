@@ -271,7 +271,6 @@ namespace Alchemy
 
         private void InvokeWaitForReleaseSkillAgain(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
         {
-            CharacterComponent characterCom = (CharacterComponent)entityGB.GetIComponent("CharacterComponent");
         }
 
         private void InvokeRemoveCharacter(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
