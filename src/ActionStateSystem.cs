@@ -36,9 +36,9 @@ namespace Alchemy
             // Configs are indexed by their own key field; if two assets share a key, the one
             // loaded last wins.
             UnityEngine.Object[] actionStateObj = Resources.LoadAll<ConfigActionState>("Config/ActionState");
-            foreach (ConfigActionState asOBj in actionStateObj)
+            foreach (ConfigActionState confActionState in actionStateObj)
             {
-                actionStateConfig[asOBj.key] = asOBj;
+                actionStateConfig[confActionState.key] = confActionState;
             }
         }
 
@@ -158,7 +158,7 @@ namespace Alchemy
             }
             if (funKey == ActionStateFunEnum.DamageCaculate)
             {
-                InvokeDamageCaculate(entityGB, methodParams, actionDiyData, index);
+                InvokeDamageCalculate(entityGB, methodParams, actionDiyData, index);
             }
             if (funKey == ActionStateFunEnum.MoveBack)
             {
@@ -232,7 +232,7 @@ namespace Alchemy
         /// <param name="methodParams"></param>
         /// <param name="actionDiyData"></param>
         /// <param name="index"></param>
-        private void InvokeDamageCaculate(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
+        private void InvokeDamageCalculate(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
         {
             CharacterComponent characterCom = (CharacterComponent)entityGB.GetIComponent("CharacterComponent");
             characterCom.SkillCalculate();
@@ -271,7 +271,6 @@ namespace Alchemy
 
         private void InvokeWaitForReleaseSkillAgain(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)
         {
-            CharacterComponent characterCom = (CharacterComponent)entityGB.GetIComponent("CharacterComponent");
         }
 
         private void InvokeRemoveCharacter(Entity entityGB, string[] methodParams, Dictionary<string, List<float>> actionDiyData, int index)

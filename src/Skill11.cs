@@ -39,8 +39,7 @@ namespace Alchemy
         {
             Buff06 buff06 = (Buff06)BuffBase.CreateBuff(BuffEnum.Buff06_ArmourDissolve);
             Dictionary<string, string> param = new Dictionary<string, string>();
-            int round = leftRound;
-            param["leftRound"] = round.ToString();
+            param["leftRound"] = leftRound.ToString();
             // The values are passed as strings. Buff06 reads them back under these exact key
             // names, so the keys must stay the same.
             param["maxPrimaryResistanceReduce"] = maxPrimaryResistanceReduce[skillData.level - 1].ToString();
@@ -179,15 +178,15 @@ namespace Alchemy
             {
                 if (enemyCharacter.attribute.primaryResistance > 30)
                 {
-                    bool shouldReturn = false;
+                    bool hasArmourDissolve = false;
                     foreach (BuffBase buff in enemyCharacter.buffList) 
                     {
                         if(buff.key == BuffEnum.Buff06_ArmourDissolve)
                         {
-                            shouldReturn = true;
+                            hasArmourDissolve = true;
                         }
                     }
-                    if (!shouldReturn)
+                    if (!hasArmourDissolve)
                     {
                         return enemyCharacter;
                     }
