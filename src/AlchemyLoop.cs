@@ -83,21 +83,21 @@ namespace Alchemy
                 }
             }
             // 计算当前收蛋强度
-            int temInputElementCount = inputElementCount;
+            int tempInputElementCount = inputElementCount;
             effectGradeLevel = lockEffectGradeLevel;
             // Grades are paid for in turn from the pooled count; once one cannot be afforded the
             // pool is zeroed, so later grades also fail. E.g. grades needing 2,3,4 and a count of
             // 6 give level 1 with 1 left over.
             for (int i=lockEffectGradeLevel+1;i<effectGrades.Count;i++)
             {
-                if(temInputElementCount >= effectGrades[i].requireElementCount)
+                if(tempInputElementCount >= effectGrades[i].requireElementCount)
                 {
                     effectGradeLevel++;
-                    temInputElementCount -= effectGrades[i].requireElementCount;
+                    tempInputElementCount -= effectGrades[i].requireElementCount;
                 }
                 else
                 {
-                    temInputElementCount = 0;
+                    tempInputElementCount = 0;
                 }
             }
         }
@@ -119,7 +119,7 @@ namespace Alchemy
         /// <summary>
         /// 收蛋后更新解锁
         /// </summary>
-        public void UnlockUpdate(AlchemyLoop modifiedAlchrmyLoop)
+        public void UnlockUpdate(AlchemyLoop modifiedAlchemyLoop)
         {
             if (unlockCount == 0)
             {
@@ -128,14 +128,14 @@ namespace Alchemy
             }
             // Only a change in a connected loop can change this loop's state; otherwise unlock
             // keeps its value.
-            if (connectLoop.Contains(modifiedAlchrmyLoop.loopIndex))
+            if (connectLoop.Contains(modifiedAlchemyLoop.loopIndex))
             {
-                int count = modifiedAlchrmyLoop.inputElementCount;
+                int count = modifiedAlchemyLoop.inputElementCount;
                 // Grades covered by the lock count as though their required elements were
                 // supplied, e.g. lock level 1 with requirements 2 and 3 adds 5 to the count.
-                for(int i=0;i<= modifiedAlchrmyLoop.lockEffectGradeLevel; i++)
+                for(int i=0;i<= modifiedAlchemyLoop.lockEffectGradeLevel; i++)
                 {
-                    count += modifiedAlchrmyLoop.effectGrades[i].requireElementCount;
+                    count += modifiedAlchemyLoop.effectGrades[i].requireElementCount;
                 }
                 unlock = count >= unlockCount;
             }

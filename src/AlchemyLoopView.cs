@@ -738,7 +738,7 @@ namespace Alchemy
         /// has to exist in alchemyLoopDict. The saved level is also stored as lockEffectGradeLevel,
         /// so the grade display counts only input made after loading.
         /// </summary>
-        public void SetAlchemyRevord(Item.AlchemyRecord alchemyRecord)
+        public void SetAlchemyRecord(Item.AlchemyRecord alchemyRecord)
         {
             if (alchemyRecord.effectGradeRecords != null)
             {

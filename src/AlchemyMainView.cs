@@ -147,7 +147,7 @@ namespace Alchemy {
 
             resultItem = new Item ();
             resultItem.itemID = configLoopMap.resultItemTempID;
-            resultItem.PraseDataFromConfig ();
+            resultItem.ParseDataFromConfig ();
 
             alchemyLoopView.OpenView (configLoopMap, isImprove);
             alchemyLoopView.UpdateResult (resultItem, resultCount);
@@ -637,7 +637,7 @@ namespace Alchemy {
                 alchemyLoopView.TotalMaterialCountAdd ();
             }
             baseItem = targetItem;
-            alchemyLoopView.SetAlchemyRevord (baseItem.alchemyRecord);
+            alchemyLoopView.SetAlchemyRecord (baseItem.alchemyRecord);
             materialItemInputDict[materialSelectIndex] = targetItem;
             alchemyLoopView.UpdateMaterialInput (materialItemInputDict);
             ItemSystem.Instance.BagRemoveItem (targetItem);

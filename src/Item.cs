@@ -97,7 +97,7 @@ namespace Alchemy
         /// Replaces the tags and element lists, then rebuilds attributes from the current quality.
         /// An ID missing from the configs throws.
         /// </summary>
-        public void PraseDataFromConfig(int itemID)
+        public void ParseDataFromConfig(int itemID)
         {
             this.itemID = itemID;
             Config config = ItemSystem.Instance.itemConfigDict[itemID];
@@ -106,9 +106,9 @@ namespace Alchemy
             element = new List<ElementEnum>(config.element);
             UpdateAttr();
         }
-        public void PraseDataFromConfig()
+        public void ParseDataFromConfig()
         {
-            PraseDataFromConfig(itemID);
+            ParseDataFromConfig(itemID);
         }
 
         /// <summary>
@@ -269,16 +269,16 @@ namespace Alchemy
             /// Property is a struct, so this changes only the copy it is called on. The caller must
             /// store the returned value. The level is capped at maxLevel.
             /// </summary>
-            public Property LevelUp(int extralLevel)
+            public Property LevelUp(int extraLevel)
             {
                 int maxLevel = GetItemPropertyBase().maxLevel;
-                if (level + extralLevel > maxLevel)
+                if (level + extraLevel > maxLevel)
                 {
                     level = maxLevel;
                 }
                 else
                 {
-                    level += extralLevel;
+                    level += extraLevel;
                 }
                 return this;
             }

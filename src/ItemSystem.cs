@@ -69,7 +69,7 @@ namespace Alchemy
             // Tags and elements come from the config first, and the random quality is set
             // afterwards. The attributes are rebuilt once the quality is known, since their extra
             // part scales with it.
-            newItem.PraseDataFromConfig(itemID);
+            newItem.ParseDataFromConfig(itemID);
             SetItemRandomData(newItem, quality, newPropertyTypeRG,propertyLevelTable);
             newItem.UpdateAttr();
             // Total is added after the config tags. AddTag skips duplicates.

@@ -67,7 +67,7 @@ public class LoopMapSelectViewOne : MonoBehaviour
         {
             if (i == selectIndex)
             {
-                ForamtSelectCell(scrollCellList[i].transform);
+                FormatSelectCell(scrollCellList[i].transform);
             }
             else
             {
@@ -123,19 +123,19 @@ public class LoopMapSelectViewOne : MonoBehaviour
         return index;
     }
 
-    void ForamtSelectCell(Transform cell)
+    void FormatSelectCell(Transform cell)
     {
         cell.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 40);
-        var iamge = cell.Find("Image").GetComponent<Image>();
-        iamge.rectTransform.sizeDelta = new Vector2(215, 35);
-        iamge.color = new Color(0.929f, 0.929f, 0.929f);
+        var image = cell.Find("Image").GetComponent<Image>();
+        image.rectTransform.sizeDelta = new Vector2(215, 35);
+        image.color = new Color(0.929f, 0.929f, 0.929f);
 
     }
     void FormatUnSelectCell(Transform cell)
     {
         cell.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 30);
-        var iamge = cell.Find("Image").GetComponent<Image>();
-        iamge.rectTransform.sizeDelta = new Vector2(200, 30);
-        iamge.color = new Color(0.73f, 0.73f, 0.73f);
+        var image = cell.Find("Image").GetComponent<Image>();
+        image.rectTransform.sizeDelta = new Vector2(200, 30);
+        image.color = new Color(0.73f, 0.73f, 0.73f);
     }
 }

@@ -160,7 +160,7 @@ namespace Alchemy
                     scrollCellList.Add(Instantiate(tempMap, cell));
                 }
                 scrollCellList[i].gameObject.SetActive(true);
-                IntMapCell(scrollCellList[i], i);
+                InitMapCell(scrollCellList[i], i);
             }
             for (int i = tabMapIDList[selectTabIndex].Count; i < scrollCellList.Count; i++)
             {
@@ -168,7 +168,7 @@ namespace Alchemy
             }
         }
 
-        private void IntMapCell(RectTransform cell, int index)
+        private void InitMapCell(RectTransform cell, int index)
         {
             ConfigLoopMap loopMap = loopMapDicts[tabMapIDList[selectTabIndex][index]];
             // A reused cell drops the listener of its earlier setup before it gets this one.
@@ -185,7 +185,7 @@ namespace Alchemy
             {
                 if (i == selectIndex)
                 {
-                    ForamtSelectCell(scrollCellList[i].transform);
+                    FormatSelectCell(scrollCellList[i].transform);
                 }
                 else
                 {
@@ -202,7 +202,7 @@ namespace Alchemy
             UpdateSV();
         }
 
-        private void ForamtSelectCell(Transform cell)
+        private void FormatSelectCell(Transform cell)
         {
             cell.GetComponent<RectTransform>().sizeDelta = new Vector2(110, 250);
             var bg = cell.Find("bg (1)").GetComponent<RectTransform>();

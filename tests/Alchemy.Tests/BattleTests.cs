@@ -233,7 +233,7 @@ namespace Alchemy.Tests
         {
             NewGame();
             var pill = new Item();
-            pill.PraseDataFromConfig(3001);
+            pill.ParseDataFromConfig(3001);
             var supply = new Item.EffectData { type = ItemEffectEnum.Effect01_Supply, level = 1 };
             supply.paramDict["maxSupply"] = "50";
             pill.effectDatas.Add(supply);
