@@ -290,12 +290,12 @@ namespace Alchemy
                 // This holds the number of skills, which is where effects begin in the combined
                 // index. For example, with 3 skills and 4 effects, index 5 maps to effectDatas[2],
                 // and index 1 maps to skillDatas[1].
-                int effectCount = resultItem.skillDatas.Count;
+                int skillCount = resultItem.skillDatas.Count;
                 foreach (var index in selectSkillOrEffect)
                 {
-                    if (index >= effectCount)
+                    if (index >= skillCount)
                     {
-                        int i = index - effectCount;
+                        int i = index - skillCount;
                         resultEffects.Add(resultItem.effectDatas[i]);
                     }
                     else

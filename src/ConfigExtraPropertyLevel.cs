@@ -42,9 +42,9 @@ namespace Alchemy
             {
                 // Each property gets its own initialized random group; a repeated property keeps
                 // the last config.
-                var newLRG = RandomGroup<int>.GetGroupFromConfig(item.levelRGConfig);
-                newLRG.RandomInit();
-                propertyLevelTableTemp.propertyLevelRGDict[item.property] =newLRG;
+                var levelRG = RandomGroup<int>.GetGroupFromConfig(item.levelRGConfig);
+                levelRG.RandomInit();
+                propertyLevelTableTemp.propertyLevelRGDict[item.property] =levelRG;
             }
 
             return propertyLevelTableTemp;

@@ -77,9 +77,9 @@ public class ItemDetailView : MonoBehaviour
                 skillCellList.Add(cell);
             }
             skillCellList[index].gameObject.SetActive(true);
-            Text DescripInCell = skillCellList[index].GetComponentInChildren<Text>();
+            Text textSkill = skillCellList[index].GetComponentInChildren<Text>();
             Button btn = skillCellList[index].GetComponentInChildren<Button>();
-            DescripInCell.text = item.skillDatas[index].GetName();
+            textSkill.text = item.skillDatas[index].GetName();
             // Cells are reused, so old listeners are cleared before adding one for the current
             // item.
             btn.onClick.RemoveAllListeners();
@@ -96,9 +96,9 @@ public class ItemDetailView : MonoBehaviour
                 skillCellList.Add(cell);
             }
             skillCellList[index].gameObject.SetActive(true);
-            Text DescripInCell = skillCellList[index].GetComponentInChildren<Text>();
+            Text textSkill = skillCellList[index].GetComponentInChildren<Text>();
             Button btn = skillCellList[index].GetComponentInChildren<Button>();
-            DescripInCell.text = item.effectDatas[i].GetNameAndLevel();
+            textSkill.text = item.effectDatas[i].GetNameAndLevel();
             btn.onClick.RemoveAllListeners();
             // Recovers the effect's own index for the listener, e.g. cell 3 with 3 skills is
             // effect 0.

@@ -101,14 +101,14 @@ public class LoopMapSelectViewOne : MonoBehaviour
     {
         float mapNormalSize = 34;
         float moveSize = 44;
-        float sRP = scrollView.content.localPosition.y;
+        float contentPosY = scrollView.content.localPosition.y;
         // Offset of the view's centre band, half the 20% not taken by the spacers.
-        float sCP = (scrollViewSize.y * (1-emptyPercent) * 0.5f);
+        float centerOffset = (scrollViewSize.y * (1-emptyPercent) * 0.5f);
 
         int index;
-        if (sRP > moveSize)
+        if (contentPosY > moveSize)
         {
-            index = (int)System.Math.Floor((sRP - moveSize + sCP) / mapNormalSize) + 1;
+            index = (int)System.Math.Floor((contentPosY - moveSize + centerOffset) / mapNormalSize) + 1;
         }
         else
         {

@@ -152,12 +152,12 @@ namespace Alchemy
         {
             // Cells are created only when a tab needs more than exist; extra cells are hidden
             // rather than destroyed.
-            var cell = scrollMapSelect.content;
+            var rootContent = scrollMapSelect.content;
             for (int i = 0; i < tabMapIDList[selectTabIndex].Count; i++)
             {
                 if (i >= scrollCellList.Count)
                 {
-                    scrollCellList.Add(Instantiate(tempMap, cell));
+                    scrollCellList.Add(Instantiate(tempMap, rootContent));
                 }
                 scrollCellList[i].gameObject.SetActive(true);
                 InitMapCell(scrollCellList[i], i);
