@@ -43,11 +43,11 @@ namespace Alchemy
         /// </summary>
         public static Dictionary<int, Color> sldColorDict = new Dictionary<int, Color>()
         {
-            {-1,(Color)new Color32(132,132,132,255) },
-            {0,(Color)new Color32(255,244,206,255)},
-            {1,(Color)new Color32(206,253,255,255)},
-            {2,(Color)new Color32(154,241,154,255)},
-            {3,(Color)new Color32(241,153,154,255)},
+            {-1,new Color32(132,132,132,255) },
+            {0,new Color32(255,244,206,255)},
+            {1,new Color32(206,253,255,255)},
+            {2,new Color32(154,241,154,255)},
+            {3,new Color32(241,153,154,255)},
         };
 
         public void InitViewLogic()

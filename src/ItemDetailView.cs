@@ -73,7 +73,7 @@ public class ItemDetailView : MonoBehaviour
             int index = i;
             if (index >= skillCellList.Count)
             {
-                RectTransform cell = Object.Instantiate(tempSkill, (RectTransform)rootSkill).GetComponent<RectTransform>();
+                RectTransform cell = Object.Instantiate(tempSkill, rootSkill).GetComponent<RectTransform>();
                 skillCellList.Add(cell);
             }
             skillCellList[index].gameObject.SetActive(true);
@@ -92,7 +92,7 @@ public class ItemDetailView : MonoBehaviour
             int index = i + item.skillDatas.Count;
             if (index >= skillCellList.Count)
             {
-                RectTransform cell = Object.Instantiate(tempSkill, (RectTransform)rootSkill).GetComponent<RectTransform>();
+                RectTransform cell = Object.Instantiate(tempSkill, rootSkill).GetComponent<RectTransform>();
                 skillCellList.Add(cell);
             }
             skillCellList[index].gameObject.SetActive(true);
