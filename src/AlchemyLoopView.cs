@@ -924,8 +924,7 @@ namespace Alchemy
             }
 
             var textElementCount = itemRoot.transform.Find("textElementCount").GetComponent<Text>();
-            var count = ItemSystem.ElementCountToWord(item.elementCount);
-            textElementCount.text = count;
+            textElementCount.text = ItemSystem.ElementCountToWord(item.elementCount);
         }
 
         public void UpdateNextBtn(bool finish)

@@ -167,12 +167,10 @@ namespace Alchemy {
             selectLoopIndex = index;
             if (selectLoopIndex >= 0) {
                 var loop = alchemyLoopView.GetAlchemyLoopDict () [selectLoopIndex];
-                var map = alchemyLoopView.GetLoopMapConfig ();
                 //如果是解锁的视图就显示选择框
                 bagView.SetBtnSelectShow (loop.unlock);
                 bagView.SortBagList (loop.inputLimit);
-                string word = "原材料 " + loop.inputLimit.GetWord ();
-                textInput.text = word;
+                textInput.text = "原材料 " + loop.inputLimit.GetWord ();
                 DisplayBagView ();
 
             } else {
@@ -569,11 +567,9 @@ namespace Alchemy {
             DisplayBagView ();
             LoopInputLimit filter = materialInputLimitDict [index];
             if (index == -1) {
-                string word = "重铸品 " + filter.GetWord ();
-                textInput.text = word;
+                textInput.text = "重铸品 " + filter.GetWord ();
             } else {
-                string word = "材料 " + filter.GetWord ();
-                textInput.text = word;
+                textInput.text = "材料 " + filter.GetWord ();
             }
 
         }
