@@ -90,7 +90,7 @@ namespace Alchemy
             {
                 var loopMap = loopMapDicts[mapID];
                 tabMapIDList[0].Add(mapID);
-                if (loopMap.loopMapType == 0)
+                if (loopMap.loopMapType == ConfigLoopMap.LoopMapTypeEnum.Equip)
                 {
                     tabMapIDList[1].Add(mapID);
                 }
