@@ -738,7 +738,7 @@ namespace Alchemy
         /// has to exist in alchemyLoopDict. The saved level is also stored as lockEffectGradeLevel,
         /// so the grade display counts only input made after loading.
         /// </summary>
-        public void SetAlchemyRevord(Item.AlchemyRecord alchemyRecord)
+        public void SetAlchemyRecord(Item.AlchemyRecord alchemyRecord)
         {
             if (alchemyRecord.effectGradeRecords != null)
             {
@@ -924,8 +924,7 @@ namespace Alchemy
             }
 
             var textElementCount = itemRoot.transform.Find("textElementCount").GetComponent<Text>();
-            var count = ItemSystem.ElementCountToWord(item.elementCount);
-            textElementCount.text = count;
+            textElementCount.text = ItemSystem.ElementCountToWord(item.elementCount);
         }
 
         public void UpdateNextBtn(bool finish)
