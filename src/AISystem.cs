@@ -51,7 +51,7 @@ namespace Alchemy
         public override void Init()
         {
             Instance = this;
-            necesaryComponent = new string[] { "AIComponent" };
+            necessaryComponent = new string[] { "AIComponent" };
             base.Init();
             InitData();
             LoadConfig();

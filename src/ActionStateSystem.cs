@@ -15,7 +15,7 @@ namespace Alchemy
 
         public override void Init()
         {
-            necesaryComponent = new string[] { "ActionStateComponent" };
+            necessaryComponent = new string[] { "ActionStateComponent" };
             instance = this;
 
             InitConfig();

@@ -131,7 +131,7 @@ namespace Alchemy
             btnEquipChange.onClick.AddListener(() => { rootMenu.gameObject.SetActive(false); OpenEquipSelectView(selectCharIndex, selectEquipIndex); });
             btnEquipDetail.onClick.AddListener(() => {
                 rootMenu.gameObject.SetActive(false); rootEquipDetail.gameObject.SetActive(true);
-                itemDetailView.UpdateItem(ExplorationSystem.Instance.GetTeamEuip(selectCharIndex, selectEquipIndex));
+                itemDetailView.UpdateItem(ExplorationSystem.Instance.GetTeamEquip(selectCharIndex, selectEquipIndex));
             });
             btnMenuBG.onClick.AddListener(() => { rootMenu.gameObject.SetActive(false); });
             btnEquipDetailBG.onClick.AddListener(() => { rootEquipDetail.gameObject.SetActive(false); });
@@ -204,7 +204,7 @@ namespace Alchemy
             {
                 for (int j = 0; j < 6; j++)
                 {
-                    var item = ExplorationSystem.Instance.GetTeamEuip(i, j);
+                    var item = ExplorationSystem.Instance.GetTeamEquip(i, j);
                     var textElementCount = equipCellDict[i][j].Find("textElementCount").GetComponent<Text>();
                     UpdateItemInfo(equipCellDict[i][j], item);
                     if (item == null)
@@ -366,7 +366,7 @@ namespace Alchemy
         /// </summary>
         private void OnClickEquip(int charIndex, int equipIndex)
         {
-            if (ExplorationSystem.Instance.GetTeamEuip(charIndex, equipIndex) == null)
+            if (ExplorationSystem.Instance.GetTeamEquip(charIndex, equipIndex) == null)
             {
                 OpenEquipSelectView(charIndex, equipIndex);
                 return;

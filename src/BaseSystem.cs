@@ -10,18 +10,18 @@ namespace Alchemy
         /// <summary>
         /// Names must parse as ComponentEnum members; an entity runs only if it has all of them.
         /// </summary>
-        protected string[] necesaryComponent = new string[] { };
+        protected string[] necessaryComponent = new string[] { };
 
 
 
         public virtual void Init()
         {
-            ECSBaseTool.Instacne.RegistSystem(this);
+            ECSBaseTool.Instance.RegistSystem(this);
         }
 
         public virtual bool CanElementRun(Entity entityGB)
         {
-            foreach (var item in necesaryComponent)
+            foreach (var item in necessaryComponent)
             {
                 if (!entityGB.HasComponent(item))
                 {

@@ -131,7 +131,7 @@ namespace Alchemy
         public override void Init()
         {
             Instance = this;
-            necesaryComponent = new string[] { "CharacterComponent" };
+            necessaryComponent = new string[] { "CharacterComponent" };
             base.Init();
             InitData();
             InitScene();
@@ -252,7 +252,7 @@ namespace Alchemy
             // Stops the looping select-arrow tween before the entity is deactivated and destroyed.
             entity.transform.Find("select").DOKill();
             entity.gameObject.SetActive(false);
-            ECSBaseTool.Instacne.DestroyEntity(entity);
+            ECSBaseTool.Instance.DestroyEntity(entity);
         }
 
         /// <summary>

@@ -249,7 +249,7 @@ namespace Alchemy
             ItemSystem.Instance.InitBeginBag();
             // Runs after the bag is filled and before unlock tables are checked; the reset above
             // gives the new game a clean state.
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
             GameProgressSystem.Instance.CheckAllUnlockTables();
 
             AfterSelectFile();
@@ -276,7 +276,7 @@ namespace Alchemy
             ExplorationSystem.Instance.EquipmentFromFile(1, clearEquipList);
             ExplorationSystem.Instance.EquipmentFromFile(2, clearEquipList);
             ExplorationSystem.Instance.SetAdventurersFormation(ExplorationSystem.defaultAdventurerPos);
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
 
             ExplorationSystem.Instance.ClearStartPoint();
 
@@ -383,7 +383,7 @@ namespace Alchemy
             ExplorationSystem.Instance.EquipmentFromFile(1, equipmentList02);
             ExplorationSystem.Instance.EquipmentFromFile(2, equipmentList03);
             ExplorationSystem.Instance.SetAdventurersFormation(adventuresFormation);
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
 
             ExplorationSystem.Instance.ClearStartPoint();
             ExplorationSystem.Instance.AddStartPoint(unlockStartPoint);

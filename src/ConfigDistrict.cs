@@ -105,7 +105,7 @@ namespace Alchemy
                 {
                     foreach (var groupConfig in monsterGroupDict.Values)
                     {
-                        if (groupConfig.IsInDistacne(item))
+                        if (groupConfig.IsInDistance(item))
                             monsterRGDict[item].randomBlocks.Add(groupConfig.Clone());
                     }
 
@@ -138,7 +138,7 @@ namespace Alchemy
                 {
                     foreach (var groupConfig in pickupGroupDict.Values)
                     {
-                        if (groupConfig.IsInDistacne(item))
+                        if (groupConfig.IsInDistance(item))
                             pickupRGDict[item].randomBlocks.Add(groupConfig.Clone());
                     }
 
@@ -172,7 +172,7 @@ namespace Alchemy
                 {
                     foreach (var groupConfig in eventGroupDict.Values)
                     {
-                        if (groupConfig.IsInDistacne(item))
+                        if (groupConfig.IsInDistance(item))
                             eventRGDict[item].randomBlocks.Add(groupConfig.Clone());
                     }
 
@@ -263,7 +263,7 @@ namespace Alchemy
                         // categories, which use the nearest lower bucket.
                         for (int i = 0; i < mapEmptyGroups.Length; i++)
                         {
-                            if (mapEmptyGroups[i].IsInDistacne(item))
+                            if (mapEmptyGroups[i].IsInDistance(item))
                             {
                                 checkPointTypeDict[item][ExplorationSystem.CheckPointEnum.Empty] += mapEmptyGroups[i].Weight;
                                 checkPointWeightSum[item] += mapEmptyGroups[i].Weight;

@@ -12,7 +12,7 @@ namespace Alchemy
         private static ECSBaseTool instance;
         public static bool isEditMode = false;
 
-        public static ECSBaseTool Instacne { get => instance; }
+        public static ECSBaseTool Instance { get => instance; }
 
         private List<BaseSystem> activeSystem;
 

@@ -518,7 +518,7 @@ namespace Alchemy
             if (autoSelectWaitTime <= 0f)
             {
                 textTipCountDown.gameObject.SetActive(false);
-                ExplorationSystem.Instance.RunAutoEventSelct();
+                ExplorationSystem.Instance.RunAutoEventSelect();
                 autoSelectCD = false;
             }
         }

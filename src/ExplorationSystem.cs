@@ -102,7 +102,7 @@ namespace Alchemy
 
         }
 
-        public Item GetTeamEuip(int charIndex, int equipIndex)
+        public Item GetTeamEquip(int charIndex, int equipIndex)
         {
             return adventurerList[charIndex].equipList[equipIndex];
         }
@@ -172,7 +172,7 @@ namespace Alchemy
         }
 
         public List<Vector2Int> AdventurersFormation => adventurersFormation;
-        public void InitAdcenturersCallback()
+        public void InitAdventurersCallback()
         {
             foreach (var item in adventurerList)
             {
@@ -725,7 +725,7 @@ namespace Alchemy
             return false;
         }
 
-        public void RunAutoEventSelct()
+        public void RunAutoEventSelect()
         {
             autoEventSelect();
         }
@@ -985,7 +985,7 @@ namespace Alchemy
         /// A maxDistance not above minDistance means no upper bound. Otherwise the range is
         /// half-open, from min inclusive to max exclusive.
         /// </summary>
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1020,7 +1020,7 @@ namespace Alchemy
         public string name;
         public int extraMinQuality;
         public int extraMaxQuality;
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1044,7 +1044,7 @@ namespace Alchemy
         public int maxDistance;
         public int Weight;
 
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1072,7 +1072,7 @@ namespace Alchemy
         public MapStartPoint mapPoint;
         public string gameEventKey;
 
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {

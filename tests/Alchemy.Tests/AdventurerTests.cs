@@ -45,7 +45,7 @@ namespace Alchemy.Tests
             PickFromBag(1);
             Assert.Equal("衣", Text(Slot3 + "tempItem/textIcon"));
             Assert.False(Find(Slot3 + "sprAdd").activeSelf);
-            Assert.Same(first, ExplorationSystem.Instance.GetTeamEuip(0, 2));
+            Assert.Same(first, ExplorationSystem.Instance.GetTeamEquip(0, 2));
             Assert.DoesNotContain(first, ItemSystem.Instance.GetBagList());
 
             Click(View + "rootTeam/rootCharactor (1)/btnDetail");
@@ -66,7 +66,7 @@ namespace Alchemy.Tests
             Click(Slot3 + "btnClickBoard");
             Click(View + "rootMenu/rootEquipMenu/btnEquipChange");
             PickFromBag(1);
-            Assert.Same(second, ExplorationSystem.Instance.GetTeamEuip(0, 2));
+            Assert.Same(second, ExplorationSystem.Instance.GetTeamEquip(0, 2));
             Assert.Contains(first, ItemSystem.Instance.GetBagList());
             Assert.DoesNotContain(second, ItemSystem.Instance.GetBagList());
         }
@@ -90,7 +90,7 @@ namespace Alchemy.Tests
             Click(Slot3 + "btnClickBoard");
             Click(View + "rootMenu/rootEquipMenu/btnEquipChange");
             Click(Bag + "btnNoItem");
-            Assert.Null(ExplorationSystem.Instance.GetTeamEuip(0, 2));
+            Assert.Null(ExplorationSystem.Instance.GetTeamEquip(0, 2));
             Assert.False(Find(Slot3 + "tempItem").activeSelf);
             Assert.True(Find(Slot3 + "sprAdd").activeSelf);
             Assert.Contains(cloth, ItemSystem.Instance.GetBagList());

@@ -52,7 +52,7 @@ namespace Alchemy.Tests
             Engine.Run(2.1f);
             Assert.Null(Engine.Find(Tip));
             var bag = ItemSystem.Instance.GetBagList().Select(item => (item.itemID, item.quality)).ToList();
-            var equip = ExplorationSystem.Instance.GetTeamEuip(0, 2);
+            var equip = ExplorationSystem.Instance.GetTeamEquip(0, 2);
             var formation = new List<Vector2Int>(ExplorationSystem.Instance.AdventurersFormation);
             var startPoints = ExplorationSystem.Instance.UnlockDistrictDict.Values.SelectMany(points => points).ToList();
             var progress = new Dictionary<string, string>(GameProgressSystem.Instance.GameProgressDict);
@@ -61,7 +61,7 @@ namespace Alchemy.Tests
             Click(Begin + "rootFileSelect/2/btnClickBag");
             Click(Begin + "btnLoad");
             Assert.Equal(bag, ItemSystem.Instance.GetBagList().Select(item => (item.itemID, item.quality)));
-            Assert.Equal((2101, equip.quality), (ExplorationSystem.Instance.GetTeamEuip(0, 2).itemID, ExplorationSystem.Instance.GetTeamEuip(0, 2).quality));
+            Assert.Equal((2101, equip.quality), (ExplorationSystem.Instance.GetTeamEquip(0, 2).itemID, ExplorationSystem.Instance.GetTeamEquip(0, 2).quality));
             Assert.Equal(formation, ExplorationSystem.Instance.AdventurersFormation);
             Assert.Equal(startPoints, ExplorationSystem.Instance.UnlockDistrictDict.Values.SelectMany(points => points));
             Assert.Equal(progress, GameProgressSystem.Instance.GameProgressDict);
