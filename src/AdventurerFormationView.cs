@@ -20,7 +20,7 @@ namespace Alchemy
         private Dictionary<Vector2Int, Adventurer> adventurerPosDict;
 
         /// <summary>
-        /// InitData must run before SetAdventureList, which uses formationPosList and the grid
+        /// InitData must run before SetAdventurerList, which uses formationPosList and the grid
         /// dictionaries.
         /// </summary>
         public void InitViewLogic()
@@ -140,7 +140,7 @@ namespace Alchemy
         /// <summary>
         /// posList must have at least as many entries as adventurersList, index for index.
         /// </summary>
-        public void SetAdventureList(List<Adventurer> adventurersList, List<Vector2Int> posList)
+        public void SetAdventurerList(List<Adventurer> adventurersList, List<Vector2Int> posList)
         {
             this.adventurersList = adventurersList;
 
@@ -156,11 +156,11 @@ namespace Alchemy
         #region Drag
         bool isDrag;
 
-        Vector2Int dragingPos;
+        Vector2Int draggingPos;
 
         private void BeginDrag(Vector2Int pos)
         {
-            dragingPos = pos;
+            draggingPos = pos;
             var _cell = gridCellDict[pos];
             var _rootSkill = _cell.Find("rootCharacter");
             _rootSkill.gameObject.SetActive(false);
@@ -174,7 +174,7 @@ namespace Alchemy
         private void EndDragSkill()
         {
             //恢复角色位置
-            gridCellDict[dragingPos].Find("rootCharacter").gameObject.SetActive(true);
+            gridCellDict[draggingPos].Find("rootCharacter").gameObject.SetActive(true);
             rootDrag.gameObject.SetActive(false);
 
             // Released outside the grid: the adventurer stays where it was.
@@ -184,19 +184,19 @@ namespace Alchemy
             // leaves the layout unchanged.
             if (adventurerPosDict[mouseOverPos] == null)//置换
             {
-                var _adventurer = adventurerPosDict[dragingPos];
+                var _adventurer = adventurerPosDict[draggingPos];
                 // Clearing the source first matters when moving, since UpdateGrid on the target
                 // then records the new position.
-                UpdateGrid(dragingPos, null);
+                UpdateGrid(draggingPos, null);
                 UpdateGrid(mouseOverPos, _adventurer);
                 
                 ExplorationSystem.Instance.SetAdventurersFormation(formationPosList);
             }
             else if (adventurerPosDict[mouseOverPos] != null)//交换
             {
-                var _adventurer0 = adventurerPosDict[dragingPos];
+                var _adventurer0 = adventurerPosDict[draggingPos];
                 var _adventurer1 = adventurerPosDict[mouseOverPos];
-                UpdateGrid(dragingPos, _adventurer1);
+                UpdateGrid(draggingPos, _adventurer1);
                 UpdateGrid(mouseOverPos, _adventurer0);
                 ExplorationSystem.Instance.SetAdventurersFormation(formationPosList);
             }

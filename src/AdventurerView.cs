@@ -291,7 +291,7 @@ namespace Alchemy
         public void InitAdventurerPos(List<Adventurer> adventurers, List<Vector2Int> posList)
         {
             adventurerFormationView.ResetView();
-            adventurerFormationView.SetAdventureList(adventurers, posList);
+            adventurerFormationView.SetAdventurerList(adventurers, posList);
         }
 
         public int CurCharIndex => curCharIndex;

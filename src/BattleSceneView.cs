@@ -87,7 +87,7 @@ namespace Alchemy
         /// PlayFloatingWord sets it to 2.
         /// </summary>
         private Dictionary<CharacterComponent, float> floatingWordResetCountDown;
-        private List<CharacterComponent> floatingWordResetingList;
+        private List<CharacterComponent> floatingWordResettingList;
 
         #endregion
 
@@ -174,7 +174,7 @@ namespace Alchemy
 
             floatingWordPos = new Dictionary<CharacterComponent, Vector3>();
             floatingWordResetCountDown = new Dictionary<CharacterComponent, float>();
-            floatingWordResetingList = new List<CharacterComponent>();
+            floatingWordResettingList = new List<CharacterComponent>();
 
             queueCharacterSprDict = new Dictionary<CharacterComponent, RectTransform>();
             queueSprCharacterDict = new Dictionary<RectTransform, CharacterComponent>();
@@ -273,7 +273,7 @@ namespace Alchemy
             headBoardPool.Push(headBoardDict[character]);
             headBoardDict.Remove(character);
             characterUIPos.Remove(character);
-            floatingWordResetingList.Remove(character);
+            floatingWordResettingList.Remove(character);
 
             RemoveCharacterQueue(character);
 
@@ -659,21 +659,21 @@ namespace Alchemy
             UpdateFloatingWordPos(characterComponent);
 
             floatingWordResetCountDown[characterComponent] = 2;
-            if (!floatingWordResetingList.Contains(characterComponent)) {
-                floatingWordResetingList.Add(characterComponent);
+            if (!floatingWordResettingList.Contains(characterComponent)) {
+                floatingWordResettingList.Add(characterComponent);
             }
         }
 
         public void CheckResetFloatingWordPos()
         {
-            if (floatingWordResetingList.Count > 0) {
+            if (floatingWordResettingList.Count > 0) {
                 // Iterates backwards so RemoveAt does not skip the next entry.
-                for (int i = floatingWordResetingList.Count - 1; i >= 0; --i) {
-                    CharacterComponent item = floatingWordResetingList[i];
+                for (int i = floatingWordResettingList.Count - 1; i >= 0; --i) {
+                    CharacterComponent item = floatingWordResettingList[i];
                     floatingWordResetCountDown[item] -= Time.deltaTime;
                     if (floatingWordResetCountDown[item] <= 0) {
                         ResetFloatingWordPos(item);
-                        floatingWordResetingList.RemoveAt(i);
+                        floatingWordResettingList.RemoveAt(i);
                     }
                 }
             }

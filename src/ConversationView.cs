@@ -22,7 +22,7 @@ namespace Alchemy
         public UnityAction bgClickCB;
         public UnityAction wordBoardEndClickCB;
 
-        private float wordDisplayInteval = 0.1f;
+        private float wordDisplayInterval = 0.1f;
 
         private bool wordPlayEnd = true;
         private string totalWord;
@@ -72,7 +72,7 @@ namespace Alchemy
 
                 textWord.text = substring;
 
-                yield return new WaitForSeconds(wordDisplayInteval);
+                yield return new WaitForSeconds(wordDisplayInterval);
             }
 
             wordPlayEnd = true;

@@ -874,7 +874,7 @@ namespace Alchemy
         }
         public void AddSkill(SkillData inputSkillData)
         {
-            bool isExitKey = false;
+            bool isExistKey = false;
             for (int i = 0; i < skillList.Count; i++)
             {
                 SkillData skillData = skillList[i];
@@ -883,10 +883,10 @@ namespace Alchemy
                     // On a duplicate key the skill's own rule decides which data to keep. Every
                     // matching entry is replaced, not only the first.
                     skillList[i] = inputSkillData.GetSkill().GetBetterSkillData(skillData, inputSkillData);
-                    isExitKey = true;
+                    isExistKey = true;
                 }
             }
-            if (!isExitKey)
+            if (!isExistKey)
             {
                 skillList.Add(inputSkillData);
             }
@@ -894,12 +894,12 @@ namespace Alchemy
 
         public void AddProperty(Item.Property property)
         {
-            bool exit = false;
+            bool exist = false;
             for (int i = 0; i < bestProperty.Count; i++)
             {
                 if (bestProperty[i].type == property.type)
                 {
-                    exit = true;
+                    exist = true;
                     // Keeps one property per type, the one with the highest level. On an equal
                     // level the earlier property stays.
                     if (property.level > bestProperty[i].level)
@@ -908,7 +908,7 @@ namespace Alchemy
                     }
                 }
             }
-            if (!exit)
+            if (!exist)
             {
                 bestProperty.Add(property);
             }

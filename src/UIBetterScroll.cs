@@ -71,14 +71,14 @@ public class UIBetterScroll : ScrollRect
         }
 
         float targetPos = 0;
-        float mathMinVulue = 99999;
+        float mathMinValue = 99999;
         for (int i = 0; i < activeCount; i++)
         {
             float pTempPos = pos2Dic[i];
 
-            if (System.MathF.Abs(dragPos - pTempPos) < mathMinVulue)
+            if (System.MathF.Abs(dragPos - pTempPos) < mathMinValue)
             {
-                mathMinVulue = System.MathF.Abs(dragPos - pTempPos);
+                mathMinValue = System.MathF.Abs(dragPos - pTempPos);
                 targetPos = pTempPos;
             }
         }

@@ -11,7 +11,7 @@ public class UIFloatingWordBoard : MonoBehaviour
 {
     public RectTransform tempFloatingWord;
     private float wordFlyingTime = 0.3f;
-    private float wordFlyingInteval = 0.1f;
+    private float wordFlyingInterval = 0.1f;
     private float wordHangUpTime = 0.8f;
     public RectTransform root;
     Stack<RectTransform> floatingWordPool;
@@ -99,7 +99,7 @@ public class UIFloatingWordBoard : MonoBehaviour
         for (int i = 0; i < floatingWord.childCount; i++)
         {
             Text text = floatingWord.GetChild(i).GetComponent<Text>();
-            // Only digits enabled by InitFloatingWord animate, each starting wordFlyingInteval
+            // Only digits enabled by InitFloatingWord animate, each starting wordFlyingInterval
             // after the previous one.
             if (text.gameObject.activeInHierarchy)
             {
@@ -113,7 +113,7 @@ public class UIFloatingWordBoard : MonoBehaviour
                     {
                         text.transform.DOScale(1, 0.2f);
                     });
-                yield return new WaitForSeconds(wordFlyingInteval);
+                yield return new WaitForSeconds(wordFlyingInterval);
             }
         }
         // With 3 digits the word is shown for 3 × 0.1 + 0.8 = 1.1 seconds before returning to the
