@@ -162,8 +162,8 @@ namespace Alchemy
         {
             draggingPos = pos;
             var _cell = gridCellDict[pos];
-            var _rootSkill = _cell.Find("rootCharacter");
-            _rootSkill.gameObject.SetActive(false);
+            var _rootCharacter = _cell.Find("rootCharacter");
+            _rootCharacter.gameObject.SetActive(false);
             rootDrag.gameObject.SetActive(true);
 
             rootDrag.gameObject.GetComponentInChildren<Text>().text = adventurerPosDict[pos].charName;
@@ -171,7 +171,7 @@ namespace Alchemy
             isDrag = true;
         }
 
-        private void EndDragSkill()
+        private void EndDrag()
         {
             //恢复角色位置
             gridCellDict[draggingPos].Find("rootCharacter").gameObject.SetActive(true);
@@ -211,10 +211,10 @@ namespace Alchemy
 
         private void Update()
         {
-            UpdateSkillDrag();
+            UpdateDrag();
         }
 
-        private void UpdateSkillDrag()
+        private void UpdateDrag()
         {
             if (isDrag)
             {
@@ -225,7 +225,7 @@ namespace Alchemy
                 {
                     isDrag = false;
                     rootDrag.gameObject.SetActive(false);
-                    EndDragSkill();
+                    EndDrag();
                 }
             }
         }

@@ -522,14 +522,14 @@ namespace Alchemy
                 CheckNextPoint();
                 explorationMapView.CheckNextPoint();
             }
-            string color = RegionWord[curDistrictConfig.region];
-            color += "·" + curDistrictConfig.districtName;
+            string headTip = RegionWord[curDistrictConfig.region];
+            headTip += "·" + curDistrictConfig.districtName;
             // Interpolates the shown distance between checkpoints. At passTime 0 it shows the
             // previous checkpoint (next minus interval), and just before normalCheckTime it nears
             // nextCheckPointDistance. With next 20, interval 5 and passTime 1.5 of 3, it shows 17.
             int displayDistance = (int)(nextCheckPointDistance + mapCheckInterval * (passTime - normalCheckTime) / normalCheckTime);
-            color += "·" + displayDistance.ToString() + "里";
-            explorationMapView.UpdateHeadTip(color);
+            headTip += "·" + displayDistance.ToString() + "里";
+            explorationMapView.UpdateHeadTip(headTip);
         }
 
         public void ContinueExplorating()
@@ -600,7 +600,7 @@ namespace Alchemy
                 explorationMapView.ShowTipView();
                 explorationMapView.SetTipTitleAndContent(title, content);
                 explorationMapView.HideAllTipButton();
-                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistance(mapPoint); });
+                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistrict(mapPoint); });
                 explorationMapView.SetTipButton(1, true, "忽略", () => { IgnoreEvent(); });
                 // When no one chooses, entering another district is never automatic; the default
                 // is to ignore it.
@@ -616,7 +616,7 @@ namespace Alchemy
                 explorationMapView.ShowTipView();
                 explorationMapView.SetTipTitleAndContent(title, content);
                 explorationMapView.HideAllTipButton();
-                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistance(mapPoint); });
+                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistrict(mapPoint); });
                 explorationMapView.SetTipButton(1, true, "忽略", () => { IgnoreEvent(); });
                 explorationMapView.SetTipButton(2, true, "记录", () => { KeepStartPoint(mapPoint); });
                 autoEventSelect = () => { KeepStartPoint(mapPoint); };
@@ -651,7 +651,7 @@ namespace Alchemy
             explorationMapView.HideTipView();
             ContinueExplorating();
         }
-        public void EnterOtherDistance(MapStartPoint startPoint)
+        public void EnterOtherDistrict(MapStartPoint startPoint)
         {
             // Replaces the current map's checkpoints with the target district's, starting at the
             // point's distance.

@@ -203,9 +203,9 @@ namespace Alchemy
                     selectCellList.Add(Instantiate<RectTransform>(tempCell,scrollSelect.content));
                 }
                 selectCellList[i].gameObject.SetActive(true);
-                ConfigDistrict startCoord = ExplorationSystem.Instance.DistrictConfigDict[districtData.districtID];
+                ConfigDistrict districtConfig = ExplorationSystem.Instance.DistrictConfigDict[districtData.districtID];
                 Text tName = selectCellList[i].Find("textName").GetComponent<Text>();
-                string dname = startCoord.districtName;
+                string dname = districtConfig.districtName;
                 if(districtData.startDistance>0)
                 {
                     dname+="·"+districtData.startDistance.ToString()+"里";

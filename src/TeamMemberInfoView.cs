@@ -133,10 +133,10 @@ namespace Alchemy
                 skillRectList[i].Find("textSkillName").GetComponent<Text>().text=skill.GetShortName();
                 skillRectList[i].Find("bg01").GetComponent<Image>().color=skill.GetIconColor();
                 Button btnClick = skillRectList[i].Find("btnClick").GetComponent<Button>();
-                int teamMemberIndex=i;
+                int skillIndex=i;
                 // A reused cell drops the listener of an earlier refresh before it gets this one.
                 btnClick.onClick.RemoveAllListeners();
-                btnClick.onClick.AddListener(()=>{OnClickSkill(teamMemberIndex);});
+                btnClick.onClick.AddListener(()=>{OnClickSkill(skillIndex);});
             }
             //多余的隐藏
             if(skillRectList.Count>skillList.Count)
@@ -153,9 +153,9 @@ namespace Alchemy
         {
             // index refers to the skillList current when the listener was added. If the list has
             // since shrunk, this can go out of range.
-            SkillData skillBase=skillList[index];
-            textSkillTitle.text=skillBase.GetName();
-            string des = skillBase.GetActualNumberDescription(attribute);
+            SkillData skillData=skillList[index];
+            textSkillTitle.text=skillData.GetName();
+            string des = skillData.GetActualNumberDescription(attribute);
             textSkillDes.text=des;
             rootSkillInfo.gameObject.SetActive(true);
             UpdateSkillSelect(index);

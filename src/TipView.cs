@@ -75,36 +75,35 @@ public class TipView : MonoBehaviour
     }
 
     /// <summary>
-    /// Keeps the tip 20 units inside a 1600x720 area; the variable names do not match the axes they
-    /// test.
+    /// Keeps the tip 20 units inside a 1600x720 area.
     /// </summary>
     Vector3 GetTipAdjustPos(Vector3 pos)
     {
 
         Vector3 tipSize = rootTipA.sizeDelta;
 
-        float leftValue = pos.y - tipSize.y * 0.5f - 20;
+        float botValue = pos.y - tipSize.y * 0.5f - 20;
+        if (botValue < 0)
+        {
+            pos.y -= botValue;
+        }
+
+        float topValue = pos.y + tipSize.y * 0.5f + 20;
+        if (topValue > 720f)
+        {
+            pos.y -= (topValue - 720f);
+        }
+
+        float leftValue = pos.x - tipSize.x * 0.5f - 20;
         if (leftValue < 0)
         {
-            pos.y -= leftValue;
+            pos.x -= leftValue;
         }
 
-        float rightValue = pos.y + tipSize.y * 0.5f + 20;
-        if (rightValue > 720f)
+        float rightValue = pos.x + tipSize.x * 0.5f + 20;
+        if (rightValue > 1600f)
         {
-            pos.y -= (rightValue - 720f);
-        }
-
-        float topValue = pos.x - tipSize.x * 0.5f - 20;
-        if (topValue < 0)
-        {
-            pos.x -= topValue;
-        }
-
-        float botValue = pos.x + tipSize.x * 0.5f + 20;
-        if (botValue > 1600f)
-        {
-            pos.x -= (botValue - 1600f);
+            pos.x -= (rightValue - 1600f);
         }
 
         return pos;
