@@ -268,7 +268,7 @@ namespace Alchemy
             }
             else
             {
-                autoSkillCellDict[skill] = (RectTransform)Instantiate(tempAutoSkill, autoSkillRootDict[adventurer]);
+                autoSkillCellDict[skill] = Instantiate(tempAutoSkill, autoSkillRootDict[adventurer]);
             }
 
             RectTransform go = autoSkillCellDict[skill];
@@ -450,7 +450,7 @@ namespace Alchemy
             {
                 if (i >= autoSkillSelectCellList.Count)
                 {
-                    autoSkillSelectCellList.Add((RectTransform) Instantiate(tempSkill, scrollAutoSkillSelect.content));
+                    autoSkillSelectCellList.Add(Instantiate(tempSkill, scrollAutoSkillSelect.content));
                 }
                 var go = autoSkillSelectCellList[i];
                 var skill = releasableSkillDict[adventurer][i];

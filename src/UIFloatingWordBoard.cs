@@ -18,13 +18,13 @@ public class UIFloatingWordBoard : MonoBehaviour
     List<RectTransform> playingWordList;
     public static Dictionary<FloatingWordTypeEnum, Color> wordTypeColorDict = new Dictionary<FloatingWordTypeEnum, Color>
     {
-        {FloatingWordTypeEnum.PrimaryDamage, new Color32((byte)50,(byte)50,(byte)5,255)},
-        {FloatingWordTypeEnum.WaterDamage, new Color32((byte)95,(byte)124,(byte)149,255)},
-        {FloatingWordTypeEnum.FireDamage, new Color32((byte)150,(byte)98,(byte)85,255)},
-        {FloatingWordTypeEnum.AirDamage, new Color32((byte)42,(byte)87,(byte)67,255)},
-        {FloatingWordTypeEnum.ThunderDamage, new Color32((byte)94,(byte)94,(byte)54,255)},
-        {FloatingWordTypeEnum.Heal, new Color32((byte)135,(byte)195,(byte)159,255)},
-        {FloatingWordTypeEnum.Sheild, new Color32((byte)97,(byte)105,(byte)113,255)},
+        {FloatingWordTypeEnum.PrimaryDamage, new Color32(50,50,5,255)},
+        {FloatingWordTypeEnum.WaterDamage, new Color32(95,124,149,255)},
+        {FloatingWordTypeEnum.FireDamage, new Color32(150,98,85,255)},
+        {FloatingWordTypeEnum.AirDamage, new Color32(42,87,67,255)},
+        {FloatingWordTypeEnum.ThunderDamage, new Color32(94,94,54,255)},
+        {FloatingWordTypeEnum.Heal, new Color32(135,195,159,255)},
+        {FloatingWordTypeEnum.Sheild, new Color32(97,105,113,255)},
     };
 
     /// <summary>
