@@ -267,8 +267,7 @@ namespace Alchemy
             }
 
             Text textElementCount = itemRoot.transform.Find("textElementCount").GetComponent<Text>();
-            string word = ItemSystem.ElementCountToWord(item.elementCount);
-            textElementCount.text = word;
+            textElementCount.text = ItemSystem.ElementCountToWord(item.elementCount);
 
 
         }

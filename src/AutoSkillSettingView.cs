@@ -227,8 +227,7 @@ namespace Alchemy
                 cellNextIndex[index] = 0;
                 for (int j = 0; j < skillList.Count; j++)
                 {
-                    var skill = skillList[j];
-                    AddAutoSkill(adventurer, skill);
+                    AddAutoSkill(adventurer, skillList[j]);
                 }
                 
                 //可释放技能列表

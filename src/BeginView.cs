@@ -261,8 +261,7 @@ namespace Alchemy
         public void ResetGameContent()
         {
             //重置背包数据
-            List<Item> totalBagList = new List<Item>();
-            ItemSystem.Instance.SetBagList(totalBagList);
+            ItemSystem.Instance.SetBagList(new List<Item>());
 
             //重置装备数据
             List<Item> clearEquipList = new List<Item>();
@@ -281,8 +280,7 @@ namespace Alchemy
             ExplorationSystem.Instance.ClearStartPoint();
 
             //重置游戏进程数据
-            Dictionary<string, string> newGameProgressDict = new Dictionary<string, string>();
-            GameProgressSystem.Instance.SetGameProgress(newGameProgressDict);
+            GameProgressSystem.Instance.SetGameProgress(new Dictionary<string, string>());
         }
 
         public void AfterSelectFile()

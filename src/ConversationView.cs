@@ -68,9 +68,7 @@ namespace Alchemy
             // a 20 letter line takes about 2.1 s.
             for (int i = 0; i <= totalWord.Length; i++)
             {
-                string substring = totalWord.Substring(0, i);
-
-                textWord.text = substring;
+                textWord.text = totalWord.Substring(0, i);
 
                 yield return new WaitForSeconds(wordDisplayInterval);
             }

@@ -66,8 +66,7 @@ namespace Alchemy
         /// </summary>
         public bool HasComponent(string componentName)
         {
-            ComponentEnum componentEnum = (ComponentEnum)System.Enum.Parse(typeof(ComponentEnum), componentName);
-            return HasComponent(componentEnum);
+            return HasComponent((ComponentEnum)System.Enum.Parse(typeof(ComponentEnum), componentName));
         }
 
         /// <summary>

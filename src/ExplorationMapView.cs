@@ -205,8 +205,7 @@ namespace Alchemy
                 ExplorationSystem.Instance.GenerateCheckPoint();
             }
             var textIcon = checkPointList[checkPointIndex].Find("textIcon").GetComponent<Text>();
-            string icon = ExplorationSystem.Instance.GetDisplayIcon(distance);
-            textIcon.text = icon;
+            textIcon.text = ExplorationSystem.Instance.GetDisplayIcon(distance);
             // Bound points stay hidden until the next UpdateExploration positions and shows them,
             // so a rebound point never flashes at its old spot.
             checkPointList[checkPointIndex].gameObject.SetActive(false);
@@ -244,10 +243,8 @@ namespace Alchemy
                 for (int j = 0; j < 6; j++)
                 {
                     var rootEquip = rootAdven.Find(string.Format("rootEquip ({0})", j + 1));
-                    var tempItem = rootEquip.Find("tempItem");
-                    rootEquipItemList[i].Add(tempItem);
-                    var supplyNum = rootEquip.Find("textNum").GetComponent<Text>();
-                    supplyNumberList[i].Add(supplyNum);
+                    rootEquipItemList[i].Add(rootEquip.Find("tempItem"));
+                    supplyNumberList[i].Add(rootEquip.Find("textNum").GetComponent<Text>());
                 }
                 bloodLineList.Add(rootAdven.Find("bloodLine").GetComponent<UIMultiSlider>());
                 textBloodList.Add(rootAdven.Find("textBlood").GetComponent<Text>());
@@ -261,8 +258,7 @@ namespace Alchemy
             // three panels built in InitAdventurerUIView.
             for (int i = 0; i < adventurers.Count; i++)
             {
-                var adven = adventurers[i];
-                InitAdventurerData(adven, i);
+                InitAdventurerData(adventurers[i], i);
             }
             UpdateAdventurerData();
         }
@@ -274,8 +270,7 @@ namespace Alchemy
             // an empty slot.
             for (int i = 0; i < 6; i++)
             {
-                var item = adventurer.equipList[i];
-                UpdateItemInfo(rootEquipItemList[index][i], item);
+                UpdateItemInfo(rootEquipItemList[index][i], adventurer.equipList[i]);
             }
         }
 
@@ -283,8 +278,7 @@ namespace Alchemy
         {
             for (int i = 0; i < adventurers.Count; i++)
             {
-                var adven = adventurers[i];
-                UpdateAdventurerData(adven, i);
+                UpdateAdventurerData(adventurers[i], i);
             }
         }
 
@@ -349,8 +343,7 @@ namespace Alchemy
                 textIcon.text = icon;
             }
             var textElementCount = itemRoot.transform.Find("textElementCount").GetComponent<Text>();
-            var word = ItemSystem.ElementCountToWord(item.elementCount);
-            textElementCount.text = word;
+            textElementCount.text = ItemSystem.ElementCountToWord(item.elementCount);
         }
         #endregion
 

@@ -388,8 +388,7 @@ namespace Alchemy
             {
                 var group = curDistrictConfig.GetMonsterGroup(checkPoint.key);
                 // Shows the first monster in the group.
-                var monsterID = group.monsterIds[0];
-                return monsterConfigDict[monsterID].name;
+                return monsterConfigDict[group.monsterIds[0]].name;
             }
             else if (checkPoint.type == CheckPointEnum.PickUp)
             {

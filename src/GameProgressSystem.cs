@@ -39,8 +39,7 @@ namespace Alchemy
 
         private void InitUnlockTableConfig()
         {
-            ConfigUnlockTable[] configUnlockTables = Resources.LoadAll<ConfigUnlockTable>("Config/UnlockTable");
-            configUnlockTableList = new List<ConfigUnlockTable>(configUnlockTables);
+            configUnlockTableList = new List<ConfigUnlockTable>(Resources.LoadAll<ConfigUnlockTable>("Config/UnlockTable"));
         }
         #endregion
 

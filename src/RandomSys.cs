@@ -183,8 +183,7 @@ namespace Alchemy
             RandomGroup<T> _newRG = new RandomGroup<T>();
             foreach (var block in config.randomBlocks)
             {
-                RandomBlock<T> _block = block.Clone();
-                _newRG.randomBlocks.Add(_block);
+                _newRG.randomBlocks.Add(block.Clone());
             }
             _newRG.key = config.key;
             return _newRG;

@@ -155,8 +155,7 @@ namespace Alchemy
             // since shrunk, this can go out of range.
             SkillData skillData=skillList[index];
             textSkillTitle.text=skillData.GetName();
-            string des = skillData.GetActualNumberDescription(attribute);
-            textSkillDes.text=des;
+            textSkillDes.text=skillData.GetActualNumberDescription(attribute);
             rootSkillInfo.gameObject.SetActive(true);
             UpdateSkillSelect(index);
         }

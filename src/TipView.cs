@@ -128,8 +128,7 @@ public class TipView : MonoBehaviour
 
         for (int i = 0; i < words.Count; i++)
         {
-            string word = words[i];
-            StartCoroutine(PlayTipB(word, markPos));
+            StartCoroutine(PlayTipB(words[i], markPos));
 
             // Advances after starting the coroutine, which reads the position before its first
             // yield.

@@ -154,7 +154,6 @@ public class UIBetterScroll : ScrollRect
                 targetIndex = activeCount-1;
         }
 
-        float targetPos = posDic[targetIndex];//确定目标位置，移动
-        content.DOLocalMoveX(targetPos, 0.5f);
+        content.DOLocalMoveX(posDic[targetIndex], 0.5f);//确定目标位置，移动
     }
 }

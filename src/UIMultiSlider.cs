@@ -74,8 +74,7 @@ namespace Alchemy
             // on that hierarchy order.
             for (int i = 0; i < rootBar.childCount; i++)
             {
-                Image barImage=rootBar.GetChild(i).GetComponent<Image>();
-                barList.Add(barImage);
+                barList.Add(rootBar.GetChild(i).GetComponent<Image>());
             }
         }
 
