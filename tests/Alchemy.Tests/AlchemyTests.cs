@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Alchemy.Tests
 {
-    /// <summary>Recipe select, base materials, loops, mix and improve (J4-J7), from the begin view's
+    /// <summary>Recipe select, base materials, loops, mix and improve, from the begin view's
     /// btnAlchemy. Bag items are made with a fixed quality (so a fixed element count: quality 20 gives
     /// one element, 45 three, 50 four) and no random properties.</summary>
     public class AlchemyTests : Scene

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Alchemy.Tests
 {
-    /// <summary>J12 battle and J14 character inspection, from the exploration's first monster
+    /// <summary>Battle and character inspection, from the exploration's first monster
     /// (a wolf at 10 li of district 106).</summary>
     public class BattleTests : Scene
     {

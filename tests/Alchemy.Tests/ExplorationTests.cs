@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Alchemy.Tests
 {
-    /// <summary>J10 start-point select and J11 exploration. District 106 puts the 野果 pickup at 5,
+    /// <summary>Start-point select and exploration. District 106 puts the 野果 pickup at 5,
     /// a wolf at 10 and an event (camp or lake path) at 15; seed 1 gives two pickup items and the camp.</summary>
     public class ExplorationTests : Scene
     {
