@@ -235,7 +235,7 @@ namespace UnityEngine
             t.gameObject.destroyed = true;
         }
 
-        /// <summary>The object at a path from its root, such as "ViewManager/BeginView/btnNew"; a
+        /// <summary>The object at a path from its root, such as "ViewManager/beginView/btnNew"; a
         /// name repeated among siblings is told apart as "name#2", "name#3"... Null when none.</summary>
         public static GameObject Find(string path)
         {
