@@ -227,8 +227,7 @@ namespace Alchemy
                 cellNextIndex[index] = 0;
                 for (int j = 0; j < skillList.Count; j++)
                 {
-                    var skill = skillList[j];
-                    AddAutoSkill(adventurer, skill);
+                    AddAutoSkill(adventurer, skillList[j]);
                 }
                 
                 //可释放技能列表
@@ -268,7 +267,7 @@ namespace Alchemy
             }
             else
             {
-                autoSkillCellDict[skill] = (RectTransform)Instantiate(tempAutoSkill, autoSkillRootDict[adventurer]);
+                autoSkillCellDict[skill] = Instantiate(tempAutoSkill, autoSkillRootDict[adventurer]);
             }
 
             RectTransform go = autoSkillCellDict[skill];
@@ -450,7 +449,7 @@ namespace Alchemy
             {
                 if (i >= autoSkillSelectCellList.Count)
                 {
-                    autoSkillSelectCellList.Add((RectTransform) Instantiate(tempSkill, scrollAutoSkillSelect.content));
+                    autoSkillSelectCellList.Add(Instantiate(tempSkill, scrollAutoSkillSelect.content));
                 }
                 var go = autoSkillSelectCellList[i];
                 var skill = releasableSkillDict[adventurer][i];

@@ -249,7 +249,7 @@ namespace Alchemy
             ItemSystem.Instance.InitBeginBag();
             // Runs after the bag is filled and before unlock tables are checked; the reset above
             // gives the new game a clean state.
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
             GameProgressSystem.Instance.CheckAllUnlockTables();
 
             AfterSelectFile();
@@ -261,8 +261,7 @@ namespace Alchemy
         public void ResetGameContent()
         {
             //重置背包数据
-            List<Item> totalBagList = new List<Item>();
-            ItemSystem.Instance.SetBagList(totalBagList);
+            ItemSystem.Instance.SetBagList(new List<Item>());
 
             //重置装备数据
             List<Item> clearEquipList = new List<Item>();
@@ -276,13 +275,12 @@ namespace Alchemy
             ExplorationSystem.Instance.EquipmentFromFile(1, clearEquipList);
             ExplorationSystem.Instance.EquipmentFromFile(2, clearEquipList);
             ExplorationSystem.Instance.SetAdventurersFormation(ExplorationSystem.defaultAdventurerPos);
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
 
             ExplorationSystem.Instance.ClearStartPoint();
 
             //重置游戏进程数据
-            Dictionary<string, string> newGameProgressDict = new Dictionary<string, string>();
-            GameProgressSystem.Instance.SetGameProgress(newGameProgressDict);
+            GameProgressSystem.Instance.SetGameProgress(new Dictionary<string, string>());
         }
 
         public void AfterSelectFile()
@@ -383,7 +381,7 @@ namespace Alchemy
             ExplorationSystem.Instance.EquipmentFromFile(1, equipmentList02);
             ExplorationSystem.Instance.EquipmentFromFile(2, equipmentList03);
             ExplorationSystem.Instance.SetAdventurersFormation(adventuresFormation);
-            ExplorationSystem.Instance.InitAdcenturersCallback();
+            ExplorationSystem.Instance.InitAdventurersCallback();
 
             ExplorationSystem.Instance.ClearStartPoint();
             ExplorationSystem.Instance.AddStartPoint(unlockStartPoint);

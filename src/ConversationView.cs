@@ -22,7 +22,7 @@ namespace Alchemy
         public UnityAction bgClickCB;
         public UnityAction wordBoardEndClickCB;
 
-        private float wordDisplayInteval = 0.1f;
+        private float wordDisplayInterval = 0.1f;
 
         private bool wordPlayEnd = true;
         private string totalWord;
@@ -68,11 +68,9 @@ namespace Alchemy
             // a 20 letter line takes about 2.1 s.
             for (int i = 0; i <= totalWord.Length; i++)
             {
-                string substring = totalWord.Substring(0, i);
+                textWord.text = totalWord.Substring(0, i);
 
-                textWord.text = substring;
-
-                yield return new WaitForSeconds(wordDisplayInteval);
+                yield return new WaitForSeconds(wordDisplayInterval);
             }
 
             wordPlayEnd = true;

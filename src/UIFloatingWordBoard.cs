@@ -11,20 +11,20 @@ public class UIFloatingWordBoard : MonoBehaviour
 {
     public RectTransform tempFloatingWord;
     private float wordFlyingTime = 0.3f;
-    private float wordFlyingInteval = 0.1f;
+    private float wordFlyingInterval = 0.1f;
     private float wordHangUpTime = 0.8f;
     public RectTransform root;
     Stack<RectTransform> floatingWordPool;
     List<RectTransform> playingWordList;
     public static Dictionary<FloatingWordTypeEnum, Color> wordTypeColorDict = new Dictionary<FloatingWordTypeEnum, Color>
     {
-        {FloatingWordTypeEnum.PrimaryDamage, new Color32((byte)50,(byte)50,(byte)5,255)},
-        {FloatingWordTypeEnum.WaterDamage, new Color32((byte)95,(byte)124,(byte)149,255)},
-        {FloatingWordTypeEnum.FireDamage, new Color32((byte)150,(byte)98,(byte)85,255)},
-        {FloatingWordTypeEnum.AirDamage, new Color32((byte)42,(byte)87,(byte)67,255)},
-        {FloatingWordTypeEnum.ThunderDamage, new Color32((byte)94,(byte)94,(byte)54,255)},
-        {FloatingWordTypeEnum.Heal, new Color32((byte)135,(byte)195,(byte)159,255)},
-        {FloatingWordTypeEnum.Sheild, new Color32((byte)97,(byte)105,(byte)113,255)},
+        {FloatingWordTypeEnum.PrimaryDamage, new Color32(50,50,5,255)},
+        {FloatingWordTypeEnum.WaterDamage, new Color32(95,124,149,255)},
+        {FloatingWordTypeEnum.FireDamage, new Color32(150,98,85,255)},
+        {FloatingWordTypeEnum.AirDamage, new Color32(42,87,67,255)},
+        {FloatingWordTypeEnum.ThunderDamage, new Color32(94,94,54,255)},
+        {FloatingWordTypeEnum.Heal, new Color32(135,195,159,255)},
+        {FloatingWordTypeEnum.Sheild, new Color32(97,105,113,255)},
     };
 
     /// <summary>
@@ -99,7 +99,7 @@ public class UIFloatingWordBoard : MonoBehaviour
         for (int i = 0; i < floatingWord.childCount; i++)
         {
             Text text = floatingWord.GetChild(i).GetComponent<Text>();
-            // Only digits enabled by InitFloatingWord animate, each starting wordFlyingInteval
+            // Only digits enabled by InitFloatingWord animate, each starting wordFlyingInterval
             // after the previous one.
             if (text.gameObject.activeInHierarchy)
             {
@@ -113,7 +113,7 @@ public class UIFloatingWordBoard : MonoBehaviour
                     {
                         text.transform.DOScale(1, 0.2f);
                     });
-                yield return new WaitForSeconds(wordFlyingInteval);
+                yield return new WaitForSeconds(wordFlyingInterval);
             }
         }
         // With 3 digits the word is shown for 3 × 0.1 + 0.8 = 1.1 seconds before returning to the

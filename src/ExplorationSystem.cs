@@ -102,7 +102,7 @@ namespace Alchemy
 
         }
 
-        public Item GetTeamEuip(int charIndex, int equipIndex)
+        public Item GetTeamEquip(int charIndex, int equipIndex)
         {
             return adventurerList[charIndex].equipList[equipIndex];
         }
@@ -172,7 +172,7 @@ namespace Alchemy
         }
 
         public List<Vector2Int> AdventurersFormation => adventurersFormation;
-        public void InitAdcenturersCallback()
+        public void InitAdventurersCallback()
         {
             foreach (var item in adventurerList)
             {
@@ -388,8 +388,7 @@ namespace Alchemy
             {
                 var group = curDistrictConfig.GetMonsterGroup(checkPoint.key);
                 // Shows the first monster in the group.
-                var monsterID = group.monsterIds[0];
-                return monsterConfigDict[monsterID].name;
+                return monsterConfigDict[group.monsterIds[0]].name;
             }
             else if (checkPoint.type == CheckPointEnum.PickUp)
             {
@@ -522,14 +521,14 @@ namespace Alchemy
                 CheckNextPoint();
                 explorationMapView.CheckNextPoint();
             }
-            string color = RegionWord[curDistrictConfig.region];
-            color += "·" + curDistrictConfig.districtName;
+            string headTip = RegionWord[curDistrictConfig.region];
+            headTip += "·" + curDistrictConfig.districtName;
             // Interpolates the shown distance between checkpoints. At passTime 0 it shows the
             // previous checkpoint (next minus interval), and just before normalCheckTime it nears
             // nextCheckPointDistance. With next 20, interval 5 and passTime 1.5 of 3, it shows 17.
             int displayDistance = (int)(nextCheckPointDistance + mapCheckInterval * (passTime - normalCheckTime) / normalCheckTime);
-            color += "·" + displayDistance.ToString() + "里";
-            explorationMapView.UpdateHeadTip(color);
+            headTip += "·" + displayDistance.ToString() + "里";
+            explorationMapView.UpdateHeadTip(headTip);
         }
 
         public void ContinueExplorating()
@@ -600,7 +599,7 @@ namespace Alchemy
                 explorationMapView.ShowTipView();
                 explorationMapView.SetTipTitleAndContent(title, content);
                 explorationMapView.HideAllTipButton();
-                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistance(mapPoint); });
+                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistrict(mapPoint); });
                 explorationMapView.SetTipButton(1, true, "忽略", () => { IgnoreEvent(); });
                 // When no one chooses, entering another district is never automatic; the default
                 // is to ignore it.
@@ -616,7 +615,7 @@ namespace Alchemy
                 explorationMapView.ShowTipView();
                 explorationMapView.SetTipTitleAndContent(title, content);
                 explorationMapView.HideAllTipButton();
-                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistance(mapPoint); });
+                explorationMapView.SetTipButton(0, true, "进入", () => { EnterOtherDistrict(mapPoint); });
                 explorationMapView.SetTipButton(1, true, "忽略", () => { IgnoreEvent(); });
                 explorationMapView.SetTipButton(2, true, "记录", () => { KeepStartPoint(mapPoint); });
                 autoEventSelect = () => { KeepStartPoint(mapPoint); };
@@ -651,7 +650,7 @@ namespace Alchemy
             explorationMapView.HideTipView();
             ContinueExplorating();
         }
-        public void EnterOtherDistance(MapStartPoint startPoint)
+        public void EnterOtherDistrict(MapStartPoint startPoint)
         {
             // Replaces the current map's checkpoints with the target district's, starting at the
             // point's distance.
@@ -725,7 +724,7 @@ namespace Alchemy
             return false;
         }
 
-        public void RunAutoEventSelct()
+        public void RunAutoEventSelect()
         {
             autoEventSelect();
         }
@@ -874,7 +873,7 @@ namespace Alchemy
         }
         public void AddSkill(SkillData inputSkillData)
         {
-            bool isExitKey = false;
+            bool isExistKey = false;
             for (int i = 0; i < skillList.Count; i++)
             {
                 SkillData skillData = skillList[i];
@@ -883,10 +882,10 @@ namespace Alchemy
                     // On a duplicate key the skill's own rule decides which data to keep. Every
                     // matching entry is replaced, not only the first.
                     skillList[i] = inputSkillData.GetSkill().GetBetterSkillData(skillData, inputSkillData);
-                    isExitKey = true;
+                    isExistKey = true;
                 }
             }
-            if (!isExitKey)
+            if (!isExistKey)
             {
                 skillList.Add(inputSkillData);
             }
@@ -894,12 +893,12 @@ namespace Alchemy
 
         public void AddProperty(Item.Property property)
         {
-            bool exit = false;
+            bool exist = false;
             for (int i = 0; i < bestProperty.Count; i++)
             {
                 if (bestProperty[i].type == property.type)
                 {
-                    exit = true;
+                    exist = true;
                     // Keeps one property per type, the one with the highest level. On an equal
                     // level the earlier property stays.
                     if (property.level > bestProperty[i].level)
@@ -908,7 +907,7 @@ namespace Alchemy
                     }
                 }
             }
-            if (!exit)
+            if (!exist)
             {
                 bestProperty.Add(property);
             }
@@ -985,7 +984,7 @@ namespace Alchemy
         /// A maxDistance not above minDistance means no upper bound. Otherwise the range is
         /// half-open, from min inclusive to max exclusive.
         /// </summary>
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1020,7 +1019,7 @@ namespace Alchemy
         public string name;
         public int extraMinQuality;
         public int extraMaxQuality;
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1044,7 +1043,7 @@ namespace Alchemy
         public int maxDistance;
         public int Weight;
 
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
@@ -1072,7 +1071,7 @@ namespace Alchemy
         public MapStartPoint mapPoint;
         public string gameEventKey;
 
-        public bool IsInDistacne(int distance)
+        public bool IsInDistance(int distance)
         {
             if (maxDistance <= minDistance)
             {
